@@ -1,0 +1,8 @@
+namespace Gartetro.Core.Interfaces {
+    /// <summary>
+    /// Receives the new view size, for example after rotation.
+    /// </summary>
+    public interface IDeviceOrientationService {
+        void ViewSizeChange(double width, double height);
+    }
+}

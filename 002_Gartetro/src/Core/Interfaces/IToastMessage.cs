@@ -1,0 +1,10 @@
+namespace Gartetro.Core.Interfaces 
+{
+    public interface IToastMessage 
+    {
+        /// <summary>
+        /// Shows a short message.
+        /// </summary>
+        void Show (string message);
+    }
+}

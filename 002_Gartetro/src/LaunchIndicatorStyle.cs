@@ -1,0 +1,11 @@
+namespace Gartetro
+{
+    /// <summary>
+    /// Two choices of launch indicator colour scheme.
+    /// </summary>
+    public enum LaunchIndicatorStyle
+    {
+        Light,
+        Dark
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+
+using Microsoft.AppCenter.Crashes;
+using Android.App;
+using Firebase.Messaging;
+using Android.Util;
+
+namespace Gartetro.Droid
+{
+    [Service(Exported = true)]
+    [IntentFilter(new[] { "com.google.firebase.INSTANCE_ID_EVENT" })]
+    public class BaseFcmRegistrationService : FirebaseMessagingService
+    {
+        private const string TAG = "GARTETRO>>>FCM";
+
+        // Forwards each refreshed token to app events. It assumes GartetroApplication.Current is
+        // set; if not, the resulting exception is only reported.
+        public override void OnNewToken(string token)
+        {
+            try
+            {
+                var androidToken = token;
+                Log.Debug(TAG, "Refreshed token: " + androidToken);
+                GartetroApplication.Current.ApplicationEvents.PushTokenRefreshed(androidToken);
+                SendRegistrationToServer(androidToken);
+            }
+            catch (Exception exc)
+            {
+                Crashes.TrackError(exc);
+            }
+        }
+
+        void SendRegistrationToServer(string token)
+        {
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using Android.App;
+using Android.Views;
+using Plugin.CurrentActivity;
+using Gartetro.Core.Interfaces;
+using Xamarin.Forms.Platform.Android;
+
+namespace Gartetro.Droid.Core
+{
+    public class AppVisuals : IAppVisuals
+    {
+        /// <summary>
+        /// Transparent means "use the configured colour", so this method cannot make the bar
+        /// transparent.
+        /// </summary>
+        public void SetStatusBarBackground(Xamarin.Forms.Color color, ApplicationConfiguration applicationConfiguration)
+        {
+            // SetStatusBarColor exists only from API 21.
+            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            {
+                // Needs an activity currently tracked by CrossCurrentActivity.
+                var window = CrossCurrentActivity.Current.Activity;
+                if (color == Xamarin.Forms.Color.Transparent)
+                    color = applicationConfiguration.StatusBarBackgroundColor;
+
+                window.Window.SetStatusBarColor(color.ToAndroid());
+            }
+        }
+
+        public void SetStatusBarText(Xamarin.Forms.Color color, ApplicationConfiguration applicationConfiguration)
+        {
+
+            try
+            {
+                if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                {
+                    var window = CrossCurrentActivity.Current.Activity;
+
+                    var contentStyle = Gartetro.Utils.ColorUtility.GetStatusBarContentStyle(color, applicationConfiguration.StatusBarContentStyle);
+
+                    var flags = window.Window.DecorView.SystemUiVisibility;
+                    // Dark content means the LightStatusBar flag (light bar, dark icons); that
+                    // flag only takes effect from API 23.
+                    if (contentStyle == Gartetro.Models.Settings.StatusBarContentStyle.Dark)
+                    {
+                        if (!flags.HasFlag(SystemUiFlags.LightStatusBar))
+                            flags = flags |= SystemUiFlags.LightStatusBar;
+                    }
+                    else
+                    {
+                        if (flags.HasFlag(SystemUiFlags.LightStatusBar))
+                            flags = flags & ~SystemUiFlags.LightStatusBar;
+                    }
+                    window.Window.DecorView.SystemUiVisibility = flags;
+                }
+            }
+            catch { }
+        }
+    }
+}
