@@ -1,3 +1,5 @@
+[assembly: Xamarin.Forms.Dependency(typeof(Normal.Droid.PlatformConstants))]
+
 namespace Normal.Droid
 {
     /// <summary>

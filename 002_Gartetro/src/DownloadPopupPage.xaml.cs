@@ -207,7 +207,7 @@ namespace Gartetro
             Device.BeginInvokeOnMainThread(() =>
             {
                 IsLoading = true;
-                ButtonText = Resources.AppResources.FILES_DOWNLOAD_BUTTON_LOADING;
+                ButtonText = Gartetro.Resources.AppResources.FILES_DOWNLOAD_BUTTON_LOADING;
             });
             // The event is raised on the calling thread. When started from the button, that is a
             // thread-pool thread, so handlers must marshal any UI work themselves.

@@ -141,7 +141,7 @@ namespace Gartetro.Core
         {
             OnStatusBarColorChange(this, model);
         }
-        public void ToogleWebview(bool enable, string message, bool showLoader)
+        public void ToogleWebview(bool enable, string message = null, bool showLoader = false)
         {
             OnWebviewToggle?.Invoke(this, new ApplicationWebviewToggle { 
                 Enable = enable,

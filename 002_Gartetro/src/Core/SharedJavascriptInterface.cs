@@ -19,7 +19,7 @@ namespace Gartetro.Core
 
         #region Basic
 
-        public AppInfo Basic_GetAppInfo()
+        public Core.Interfaces.IAppInfo Basic_GetAppInfo()
         {
             return AppUtility.AppInfo;
         }

@@ -30,19 +30,19 @@ namespace Gartetro.Utils
                 GetLocalNotificationUtility().SendLocalPush(message);
             }
         }
-        public static void SendDeliveryReport(Uri uri, bool fireAndForget, HttpUtilityRequest request)
+        public static void SendDeliveryReport(Uri uri, bool fireAndForget = true, HttpUtilityRequest request = null)
         {
             try
             {
                 if (fireAndForget)
                 {
                     Task.Run(async () =>
-                        await HttpUtility.PostAsJsonAsync<string>(uri, request)
+                        await HttpUtility.PostAsJsonAsync<string>(uri, request, null)
                     );
                 }
                 else
                 {
-                    HttpUtility.PostAsJson<string>(uri, request);
+                    HttpUtility.PostAsJson<string>(uri, request, null);
                 }
             } 
             catch(Exception ex)

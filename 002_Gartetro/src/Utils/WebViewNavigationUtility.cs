@@ -5,11 +5,6 @@ using System.Linq;
 
 namespace Gartetro.Utils
 {
-    public enum WebViewNavigationType
-    {
-        Stay, External, Loading, None
-    }
-
     public static class WebViewNavigationUtility
     {
         static readonly string[] _gartetroDomains = new string[] { "gartetrodev.example", "gartetrotest.example", "gartetroapp.example" };

@@ -20,5 +20,12 @@ namespace Gartetro.Core.Extensions {
                 return DateTimeOffset.UtcNow.ToString("yyyy-MM-ddTHH\\:mm\\:sszzz", _culture);
             }
         }
+
+        /// <summary>
+        /// Milliseconds since 1970-01-01 UTC.
+        /// </summary>
+        public static long GetCurrentMilli() {
+            return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        }
     }
 }

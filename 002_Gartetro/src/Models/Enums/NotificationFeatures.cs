@@ -11,6 +11,7 @@ namespace Gartetro.Models.Enums
         DefaultPushNotification = 1,
         DataNotification = 2,
         VisibleDataNotification = 4,
-        DeliveryReports = 8
+        DeliveryReports = 8,
+        All = DefaultPushNotification | DataNotification | VisibleDataNotification | DeliveryReports
     }
 }

@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Content.Res;
 using Android.Webkit;
 using Android.Graphics;
-using Android.Media;
 using Android.OS;
 using Android.Widget;
 using Java.Lang;
@@ -481,10 +480,10 @@ namespace GarbeVia.Droid
 
 			switch (navigationType)
 			{
-				case WebViewNavigationType.AppNavigation:
+				case WebViewNavigationType.Stay:
 					shouldOverrideUrlLoading = false;
 					break;
-				case WebViewNavigationType.Redirect:
+				case WebViewNavigationType.External:
 					shouldOverrideUrlLoading = true;
 					var uri = HttpUtility.GetUri(requestUrr);
 					try

@@ -263,12 +263,12 @@ namespace Gartetro.Droid
                 case AppScreenOrientation.All:
                     androidOrientation = ScreenOrientation.User;
                     break;
-                case AppScreenOrientation.Default:
+                case AppScreenOrientation.Undefined:
                 default:
                     break;
             }
 
-            if (orientation == AppScreenOrientation.Default)
+            if (orientation == AppScreenOrientation.Undefined)
             {
                 _temporaryScreenOrientation = null;
             }

@@ -83,8 +83,8 @@ namespace Gartetro.Droid.Core
         /// <summary>
         /// Fixed on Android: does not depend on the device or on notification permission.
         /// </summary>
-        public Gartetro.Models.Enums.NotificationFeatures NotificationFeatures => Models.Enums.NotificationFeatures.Full;
+        public Gartetro.Models.Enums.NotificationFeatures NotificationFeatures => Gartetro.Models.Enums.NotificationFeatures.All;
 
-        public Gartetro.Models.PushTokenType PushTokenType => Models.PushTokenType.Firebase;
+        public Gartetro.Models.PushTokenType PushTokenType => Gartetro.Models.PushTokenType.Android;
     }
 }

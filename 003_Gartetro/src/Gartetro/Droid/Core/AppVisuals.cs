@@ -40,7 +40,7 @@ namespace Gartetro.Droid.Core
                     var flags = window.Window.DecorView.SystemUiVisibility;
                     // Dark content means the LightStatusBar flag (light bar, dark icons); that
                     // flag only takes effect from API 23.
-                    if (contentStyle == Gartetro.Models.Settings.StatusBarContentStyle.Dark)
+                    if (contentStyle == Gartetro.StatusBarContentStyle.Dark)
                     {
                         if (!flags.HasFlag(SystemUiFlags.LightStatusBar))
                             flags = flags |= SystemUiFlags.LightStatusBar;

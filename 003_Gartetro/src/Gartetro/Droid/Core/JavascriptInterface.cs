@@ -296,7 +296,7 @@ namespace Gartetro.Droid.Core
                     var isPinStored = biometricAuth.IsPinStoredAsync(request.UserToken).GetAwaiter().GetResult();
                     if (isPinStored)
                     {
-                        result.Status = BiometricStatus.Saved;
+                        result.Status = BiometricStatus.Stored;
                     }
                 }
             }
@@ -317,7 +317,8 @@ namespace Gartetro.Droid.Core
 
             if (mainPage.IsWebviewVisible == false)
             {
-                result.Status = BiometricStatus.Unavailable;
+                result.Status = BiometricStatus.Error;
+                result.ErrorCode = "BIOMETRIC_NOT_AVAILABLE";
                 return result.ToJson();
             }
 
@@ -329,12 +330,12 @@ namespace Gartetro.Droid.Core
                 BiometricAuthenticator biometricAuth = new BiometricAuthenticator();
                 BiometricAuthenticatorResult authResult = biometricAuth.GetBiometricAuthentication(GetMainActivity()!, request.UserToken, "Log on using biometrics").GetAwaiter().GetResult();
 
-                if (authResult.Status == BiometricStatus.Complete)
+                if (authResult.Status == BiometricStatus.Success)
                 {
                     string? storedPin = biometricAuth.GetStoredPinAsync(request.UserToken).GetAwaiter().GetResult();
                     if (!string.IsNullOrWhiteSpace(storedPin))
                     {
-                        result.Status = BiometricStatus.Complete;
+                        result.Status = BiometricStatus.Success;
                         result.PinCode = storedPin;
                         return result.ToJson();
                     }
@@ -380,7 +381,7 @@ namespace Gartetro.Droid.Core
 
                 if (cleared)
                 {
-                    result.Status = BiometricStatus.Complete;
+                    result.Status = BiometricStatus.Success;
                 }
             }
             catch (Exception ex)
@@ -406,7 +407,7 @@ namespace Gartetro.Droid.Core
                 BiometricAuthenticator biometricAuth = new BiometricAuthenticator();
                 BiometricAuthenticatorResult authResult = biometricAuth.GetBiometricAuthentication(GetMainActivity()!, request.UserToken, "Enable biometric login").GetAwaiter().GetResult();
 
-                if (authResult.Status == BiometricStatus.Complete)
+                if (authResult.Status == BiometricStatus.Success)
                 {
                     var saved = biometricAuth.SetStoredPinAsync(request.UserToken, request.PinCode)
                                         .GetAwaiter()
@@ -420,7 +421,7 @@ namespace Gartetro.Droid.Core
                         return result.ToJson();
                     }
 
-                    result.Status = BiometricStatus.Complete;
+                    result.Status = BiometricStatus.Success;
                     return result.ToJson();
                 }
                 else
@@ -500,9 +501,9 @@ namespace Gartetro.Droid.Core
 
         [Export("push_getToken")]
         [JavascriptInterface]
-        public string Push_GetToken(GartetroMainActivity activity)
+        public string Push_GetToken()
         {
-            return GetPushToken(activity).ToJson();
+            return GetPushToken(GetMainActivity()!).ToJson();
         }
 
         public PushTokenModel GetPushToken(GartetroMainActivity activity)
@@ -715,6 +716,7 @@ namespace Gartetro.Droid.Core
                     () => { InvokeJS($"{_shared.CallbackName}.sharing.shareOnFacebook('{JsonConvert.SerializeObject(new { status = "cancelled" })}')"); },
                     (e) => { InvokeJS($"{_shared.CallbackName}.sharing.shareOnFacebook('{JsonConvert.SerializeObject(new { status = "failed" })}')"); }
                     );
+                shareDialog.RegisterCallback(activity.FacebookCallbackManager, _shareCallback);
 
                 ShareLinkContent content = new ShareLinkContent.Builder()
                     .SetContentUrl(Android.Net.Uri.Parse(facebookShareModel.Url))

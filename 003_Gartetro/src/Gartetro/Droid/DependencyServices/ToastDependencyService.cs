@@ -2,7 +2,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
-using AndroidX.Core.View;
 using Gartetro.Core.Interfaces;
 using System;
 using Xamarin.Essentials;

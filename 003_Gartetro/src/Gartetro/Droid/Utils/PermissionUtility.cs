@@ -15,7 +15,7 @@ namespace Gartetro.Droid.Utils
         /// Requests the permission only when it is not granted yet. The result arrives in the
         /// activity's callback under permissionCode.
         /// </summary>
-        public static void AskForPermission(Activity activity, string permission, int permissionCode)
+        public static void AskForPermission(this Activity activity, string permission, int permissionCode)
         {
             var hasPermission = HasPermission(activity, permission);
 
@@ -33,7 +33,7 @@ namespace Gartetro.Droid.Utils
         /// Requests only the permissions still missing, in one dialog. An empty or fully granted
         /// list shows nothing.
         /// </summary>
-        public static void AskForPermissions(Activity activity, IEnumerable<string> permissions, int permissionCode)
+        public static void AskForPermissions(this Activity activity, IEnumerable<string> permissions, int permissionCode)
         {
             var permissionsNeeded = new List<string>();
             foreach (var p in permissions)
@@ -49,7 +49,7 @@ namespace Gartetro.Droid.Utils
             }
         }
 
-        public static bool HasPermission(Activity activity, string permission)
+        public static bool HasPermission(this Activity activity, string permission)
         {
             return ContextCompat.CheckSelfPermission(activity.ApplicationContext, permission) == Permission.Granted;
         }
@@ -57,7 +57,7 @@ namespace Gartetro.Droid.Utils
         /// <summary>
         /// Returns true for an empty list. It stops at the first denied permission.
         /// </summary>
-        public static bool HasPermissions(Activity activity, params string[] permissions)
+        public static bool HasPermissions(this Activity activity, params string[] permissions)
         {
             foreach (var singlePermission in permissions)
             {

@@ -44,8 +44,8 @@ namespace Gartetro.Droid.Utils.Broadcast
 
             // Only the download whose id was saved under "downloadId" is opened; other completed
             // downloads are ignored.
-            var downloadId = await SecureStorage.GetAsync(nameof(downloadId));
-            var fileName = await SecureStorage.GetAsync(nameof(fileName));
+            var downloadId = await SecureStorage.GetAsync("downloadId");
+            var fileName = await SecureStorage.GetAsync("fileName");
 
             // Compared as decimal text because SecureStorage holds strings.
             if (id.ToString() == downloadId)

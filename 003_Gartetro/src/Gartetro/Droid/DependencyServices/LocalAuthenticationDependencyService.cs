@@ -1,0 +1,18 @@
+using Android.App;
+using Android.Content;
+using Gartetro.Core.Interfaces;
+
+namespace Gartetro.Droid.DependencyServices
+{
+    public class LocalAuthenticationDependencyService : ILocalAuthenticationService
+    {
+        /// <summary>
+        /// True when the device is locked with a PIN, pattern or password.
+        /// </summary>
+        public bool IsDeviceSecure()
+        {
+            var keyguardManager = (KeyguardManager)Application.Context.GetSystemService(Context.KeyguardService);
+            return keyguardManager.IsDeviceSecure;
+        }
+    }
+}
