@@ -50,6 +50,10 @@ namespace Android.Host
         {
             Destroy();
             Application = null;
+            lock (Log)
+            {
+                Log.Clear();
+            }
             AppDirectory = Path.GetFullPath(appDirectory);
             DataDirectory = dataDirectory ?? Path.Combine(Path.GetTempPath(), "android-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDirectory);
@@ -62,6 +66,9 @@ namespace Android.Host
             ResetPermissions();
             ResetNotifications();
             ResetShown();
+            ResetPush();
+            ResetBiometric();
+            ResetFacebook();
             lock (_receivers)
             {
                 _receivers.Clear();

@@ -105,7 +105,7 @@ namespace Android.Webkit
         /// <summary>The text of the current page, as the server sent it.</summary>
         internal string PageContent { get; private set; }
 
-        internal IReadOnlyDictionary<string, Java.Lang.Object> JavascriptInterfaces => _interfaces;
+        public IReadOnlyDictionary<string, Java.Lang.Object> JavascriptInterfaces => _interfaces;
 
         internal bool TimersPaused { get; private set; }
 

@@ -25,6 +25,8 @@ using Android.Runtime;
 using System.ComponentModel;
 using ApplicationEvents = Gartetro.Core.ApplicationEvents;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(GarbeVia.FastWebView), typeof(GarbeVia.Droid.FastWebViewRenderer))]
+
 namespace GarbeVia.Droid
 {
 	/// <summary>

@@ -5,6 +5,8 @@ using Android.Provider;
 using Gartetro.Core.Interfaces;
 using System;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gartetro.Droid.Core.AppInfo))]
+
 namespace Gartetro.Droid.Core
 {
     public class AppInfo : IAppInfo

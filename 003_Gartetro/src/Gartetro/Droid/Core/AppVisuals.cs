@@ -4,6 +4,8 @@ using Plugin.CurrentActivity;
 using Gartetro.Core.Interfaces;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gartetro.Droid.Core.AppVisuals))]
+
 namespace Gartetro.Droid.Core
 {
     public class AppVisuals : IAppVisuals

@@ -3,6 +3,8 @@ using Android.Views;
 using Plugin.CurrentActivity;
 using Gartetro.Core.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gartetro.Droid.DependencyService.DeviceOrientationService))]
+
 namespace Gartetro.Droid.DependencyService
 {
     public class DeviceOrientationService : IDeviceOrientationService

@@ -2,6 +2,8 @@ using Android.App;
 using Android.Content;
 using Gartetro.Core.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gartetro.Droid.DependencyServices.LocalAuthenticationDependencyService))]
+
 namespace Gartetro.Droid.DependencyServices
 {
     public class LocalAuthenticationDependencyService : ILocalAuthenticationService

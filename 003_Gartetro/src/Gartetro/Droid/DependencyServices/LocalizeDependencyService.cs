@@ -2,6 +2,8 @@ using System.Globalization;
 using System.Threading;
 using Gartetro.Utils;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gartetro.Droid.DependencyServices.LocalizeDependencyService))]
+
 namespace Gartetro.Droid.DependencyServices
 {
     public class LocalizeDependencyService : ILocalize

@@ -7,6 +7,8 @@ using System;
 using Xamarin.Essentials;
 using ApplicationBase = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gartetro.Droid.DependencyServices.ToastDependencyService))]
+
 
 namespace Gartetro.Droid.DependencyServices
 {

@@ -6,6 +6,8 @@ using GarbeVia;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(GarbeVia.VideoLayout), typeof(Gartetro.Droid.Renderers.VideoLayoutRenderer))]
+
 namespace Gartetro.Droid.Renderers
 {
     /// <summary>

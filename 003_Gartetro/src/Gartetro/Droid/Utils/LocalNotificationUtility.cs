@@ -12,6 +12,8 @@ using Gartetro.Models;
 using Gartetro.Utils;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Gartetro.Droid.Utils.LocalNotificationUtility))]
+
 namespace Gartetro.Droid.Utils
 {
     public class LocalNotificationUtility : ILocalNotificationUtility
