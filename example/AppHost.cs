@@ -83,10 +83,17 @@ namespace Example
                 case "grant": Phone.AnswerPermissions(true); break;
                 case "deny": Phone.AnswerPermissions(false); break;
                 case "dialog": Phone.AnswerDialog(arg); break;
+                case "result" when words[0] == "photo": Phone.TakePhoto(); break;
                 case "result":
                     Intent result = null;
-                    if (words.Length > 1)
+                    if (words.Length == 2)
                         result = new Intent().SetData(Android.Net.Uri.Parse(words[1]));
+                    else if (words.Length > 2)
+                    {
+                        result = new Intent { ClipData = new ClipData("files", null, new ClipData.Item(Android.Net.Uri.Parse(words[1]))) };
+                        foreach (var uri in words.Skip(2))
+                            result.ClipData.AddItem(new ClipData.Item(Android.Net.Uri.Parse(uri)));
+                    }
                     Phone.AnswerActivityResult(words[0] == "ok" ? Result.Ok : Result.Canceled, result);
                     break;
                 case "fingerprint": Phone.AnswerBiometricPrompt(Enum.Parse<BiometricAnswer>(arg, true)); break;

@@ -38,6 +38,14 @@ namespace AndroidX.Core.Content
             return Android.Net.Uri.Parse($"content://{authority}/{Uri.EscapeDataString(bestName)}/{encoded}");
         }
 
+        /// <summary>The file behind one of the provider's content URIs (what an app it granted writes to).</summary>
+        internal static string GetFileForUri(Android.Net.Uri uri)
+        {
+            var parts = uri.Path.TrimStart('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
+            var root = GetRoots().First(r => r.Name == parts[0]).Root;
+            return Path.Combine(new[] { root }.Concat(parts.Skip(1)).ToArray());
+        }
+
         // The roots named in the app's file_paths.xml, each with the folder it stands for.
         private static (string Name, string Root)[] GetRoots()
         {

@@ -597,6 +597,20 @@ namespace Android.Host
             });
         }
 
+        /// <summary>
+        /// The person picks the camera offered in the oldest chooser awaiting a result and takes a
+        /// photo (or video): the camera writes it to the capture's EXTRA_OUTPUT and answers Ok.
+        /// </summary>
+        public static void TakePhoto()
+        {
+            var capture = PendingActivityResults.FirstOrDefault()?.Intent.Extras?.GetParcelableArray(Intent.ExtraInitialIntents)?.OfType<Intent>().FirstOrDefault()
+                ?? throw new InvalidOperationException("No camera is offered");
+            var output = (Android.Net.Uri)capture.Extras.Get(Android.Provider.MediaStore.ExtraOutput);
+            System.IO.File.WriteAllBytes(AndroidX.Core.Content.FileProvider.GetFileForUri(output), new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            Report("camera", $"{capture.Action} saved to {output}");
+            AnswerActivityResult(Result.Ok);
+        }
+
         #endregion
     }
 }
