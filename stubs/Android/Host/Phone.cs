@@ -69,6 +69,7 @@ namespace Android.Host
             ResetPush();
             ResetBiometric();
             ResetFacebook();
+            (ChosenFiles, GeolocationAllowed) = (null, null);
             lock (_receivers)
             {
                 _receivers.Clear();
