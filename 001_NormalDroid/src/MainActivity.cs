@@ -18,7 +18,7 @@ namespace Normal.Droid
         },
         DataHosts = new[]
         {
-				"app.example"
+				"normal.gartetroapp.example"
         },
         AutoVerify = true,
         DataSchemes = new[]
