@@ -12,6 +12,7 @@ namespace Example
         {
             Android.Host.Phone.Output += Console.WriteLine;
             AppHost.Start(AppHost.Folder("example", "www"), args.Length > 0 ? args[0] : null);
+            AppHost.Server.Received += request => { if (request.Method == "POST") Console.WriteLine("server: " + request); };
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             {

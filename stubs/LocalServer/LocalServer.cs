@@ -167,6 +167,23 @@ public sealed class LocalServer
             }
             request.Body = Encoding.UTF8.GetString(body, 0, read);
         }
+        else if (request.Headers.TryGetValue("Transfer-Encoding", out var coding) && coding.Contains("chunked", StringComparison.OrdinalIgnoreCase))
+        {
+            // A body of unknown length (as HttpClient posts JSON) comes in chunks: hex size, data, CRLF; size 0 and trailers end it.
+            var body = new MemoryStream();
+            int size;
+            while ((size = Convert.ToInt32((ReadLine(stream) ?? "0").Split(';')[0].Trim(), 16)) > 0)
+            {
+                var chunk = new byte[size];
+                stream.ReadExactly(chunk);
+                body.Write(chunk);
+                ReadLine(stream);
+            }
+            while (!string.IsNullOrEmpty(ReadLine(stream)))
+            {
+            }
+            request.Body = Encoding.UTF8.GetString(body.ToArray());
+        }
         return request;
     }
 

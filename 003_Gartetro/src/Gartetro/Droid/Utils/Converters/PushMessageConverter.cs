@@ -85,7 +85,7 @@ namespace Gartetro.Droid.Utils.Converters
                 Id = GetValue(data, IdKey) ?? deliveryId,
                 Title = title,
                 Body = body,
-                Badge = int.TryParse(GetValue(data, BadgeKey), out var badge) ? badge : (int?)null,
+                Badge = GetValue(data, BadgeKey) is string badge ? int.Parse(badge) : (int?)null,
                 Payload = payload,
                 DataOnly = string.IsNullOrEmpty(title) && string.IsNullOrEmpty(body),
                 ShowOnOpenApp = bool.TryParse(GetValue(data, ShowOnOpenAppKey), out var showOnOpenApp) && showOnOpenApp,
