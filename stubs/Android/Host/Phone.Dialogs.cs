@@ -70,6 +70,13 @@ namespace Android.Host
             {
                 StartedIntents.Clear();
             }
+            foreach (var shown in new[] { JavaScript, OpenedInBrowser, OpenedByLauncher })
+            {
+                lock (shown)
+                {
+                    shown.Clear();
+                }
+            }
         }
     }
 }
