@@ -72,6 +72,7 @@ namespace Gartetro.Droid
 
         protected override void OnCreate(Bundle savedInstanceState)
         {
+            Xamarin.Forms.Forms.Init(this, savedInstanceState);
             if (Device.Idiom == TargetIdiom.Phone)
             {
                 // For phones, set the default screen orientation to Portrait.
@@ -88,7 +89,6 @@ namespace Gartetro.Droid
 
             base.OnCreate(savedInstanceState);
 
-            Xamarin.Forms.Forms.Init(this, savedInstanceState);
             Popup.Init(this);
             
             ConfigurePush();
