@@ -102,7 +102,7 @@ namespace Example
                 case "popup": ShowPopup(words[0], words[1], long.Parse(words[2])); break;
                 case "popup-open": OnMain(() => Application.Current.MainPage.Navigation.ModalStack.OfType<Gartetro.DownloadPopupPage>().Last().OnOpenFileButtonClick(null, EventArgs.Empty)); break;
                 case "sdk": Phone.SetSdk(int.Parse(arg)); break;
-                case "wait": System.Threading.Thread.Sleep(int.Parse(arg)); Phone.RunUntilIdle(); break;
+                case "wait": Phone.RunUntil(() => false, int.Parse(arg)); break;
                 default: throw new ArgumentException($"unknown command '{command}'");
             }
             return null;

@@ -70,12 +70,13 @@ namespace Android.OS
         /// </summary>
         public bool RunUntilIdle(int maxMillis = 15000)
         {
-            return RunUntil(() => false, maxMillis);
+            return RunUntil(null, maxMillis);
         }
 
         /// <summary>
-        /// Runs the loop until the condition holds (checked between work items) or the loop is
-        /// idle, or the time is up. Returns true when the condition held or idle was reached.
+        /// Runs the loop until the condition holds (checked between work items), or with no
+        /// condition until it is idle, or until the time is up. Returns true when the condition
+        /// held or idle was reached.
         /// </summary>
         public bool RunUntil(Func<bool> condition, int maxMillis = 15000)
         {
@@ -88,7 +89,7 @@ namespace Android.OS
                 var end = DateTime.UtcNow.AddMilliseconds(maxMillis);
                 while (true)
                 {
-                    if (condition())
+                    if (condition?.Invoke() == true)
                         return true;
                     Action work = null;
                     lock (_lock)
@@ -107,11 +108,11 @@ namespace Android.OS
                         }
                         else
                         {
-                            if (_queue.Count == 0 && Volatile.Read(ref _pending) <= 0)
+                            if (condition == null && _queue.Count == 0 && Volatile.Read(ref _pending) <= 0)
                                 return true;
                             if (now >= end)
                                 return false;
-                            var wait = end - now;
+                            var wait = condition == null ? end - now : TimeSpan.FromMilliseconds(10);
                             foreach (var item in _queue)
                             {
                                 if (item.Due - now < wait)
