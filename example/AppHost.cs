@@ -100,9 +100,10 @@ namespace Example
                 case "fullscreen": Phone.EnterVideoFullscreen(); break;
                 case "exit-fullscreen": Phone.ExitVideoFullscreen(); break;
                 case "popup": ShowPopup(words[0], words[1], long.Parse(words[2])); break;
-                case "popup-open": OnMain(() => Application.Current.MainPage.Navigation.ModalStack.OfType<Gartetro.DownloadPopupPage>().Last().OnOpenFileButtonClick(null, EventArgs.Empty)); break;
+                case "popup-open": OnMain(() => { var popup = Application.Current.MainPage.Navigation.ModalStack.OfType<Gartetro.DownloadPopupPage>().Last(); FindButton(popup, popup.ButtonText).SendClicked(); }); break;
                 case "sdk": Phone.SetSdk(int.Parse(arg)); break;
-                case "wait": Phone.RunUntil(() => false, int.Parse(arg)); break;
+                case "language": Phone.SetLocale(arg); break;
+                case "wait": Android.OS.Looper.MainLooper.Post(() => { }, int.Parse(arg)); Phone.RunUntilIdle(int.Parse(arg) + 15000); break;
                 default: throw new ArgumentException($"unknown command '{command}'");
             }
             return null;

@@ -11,7 +11,7 @@ namespace Example
         public static void Main(string[] args)
         {
             Android.Host.Phone.Output += Console.WriteLine;
-            AppHost.Start(AppHost.Folder("example", "www"), args.Length > 0 ? args[0] : null);
+            AppHost.Start(Environment.GetEnvironmentVariable("EXAMPLE_WWW") ?? AppHost.Folder("example", "www"), args.Length > 0 ? args[0] : null);
             string line;
             while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
             {

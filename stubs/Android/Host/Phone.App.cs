@@ -131,6 +131,10 @@ namespace Android.Host
         {
             if (Application != null)
                 return;
+            // As Android's runtime does, the process starts in the device's language.
+            var culture = new System.Globalization.CultureInfo(Java.Util.Locale.Default.ToLanguageTag());
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = culture;
             var type = AppAssemblies.SelectMany(SafeTypes).FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null);
             Application = type == null ? new Application() : (Application)Activator.CreateInstance(type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             Report("app", $"process started ({Application.GetType().Name})");
