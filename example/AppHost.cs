@@ -103,7 +103,11 @@ namespace Example
                 case "popup-open": OnMain(() => { var popup = Application.Current.MainPage.Navigation.ModalStack.OfType<Gartetro.DownloadPopupPage>().Last(); FindButton(popup, popup.ButtonText).SendClicked(); }); break;
                 case "sdk": Phone.SetSdk(int.Parse(arg)); break;
                 case "language": Phone.SetLocale(arg); break;
-                case "wait": Android.OS.Looper.MainLooper.Post(() => { }, int.Parse(arg)); Phone.RunUntilIdle(int.Parse(arg) + 15000); break;
+                case "wait":
+                    var until = DateTime.UtcNow.AddMilliseconds(int.Parse(arg));
+                    Android.OS.Looper.MainLooper.Post(() => { }, int.Parse(arg));
+                    Phone.RunUntil(() => DateTime.UtcNow >= until, int.Parse(arg) + 1000);
+                    break;
                 default: throw new ArgumentException($"unknown command '{command}'");
             }
             return null;

@@ -8,9 +8,9 @@ namespace Gartetro.Tests
     /// <summary>The app installed and launched as the example does it, on the tests' own web folder.</summary>
     public abstract class AppTest : IDisposable
     {
-        protected AppTest(string link = null)
+        protected AppTest(string link = null, string www = "www")
         {
-            AppHost.Start(AppHost.Folder("tests", "Gartetro.Tests", "www"), link);
+            AppHost.Start(AppHost.Folder("tests", "Gartetro.Tests", www), link);
         }
 
         public void Dispose() => AppHost.Stop();
