@@ -60,7 +60,7 @@ namespace Gartetro.Tests
         {
             var file = Task.Run(() => HttpUtility.DownloadFileAsync(Site + "/download/report.pdf", Request.Cookies)).Result;
             Assert.Equal("a=1; b=2", Received("/download/report.pdf").Headers["Cookie"]);
-            Assert.Equal("%PDF-1.4 report\n", System.Text.Encoding.UTF8.GetString(file.ContentAsBytes));
+            Assert.Equal("%PDF-1.1\n%%EOF\n", System.Text.Encoding.UTF8.GetString(file.ContentAsBytes));
             Assert.Equal("application/pdf", file.GetContentType());
             var disposition = HttpUtility.GetContentDisposition(file.ContentHeaders);
             Assert.Equal("attachment", disposition.DispositionType);

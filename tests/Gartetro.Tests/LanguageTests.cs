@@ -19,6 +19,7 @@ namespace Gartetro.Tests
             Assert.Contains(webView.LoadingMessage, new[] { "Indlæser...", "Gør klar...", "Næsten færdig..." });
             Do("scanner_scanBarcode QR_CODE");
             Assert.Equal("Annuller", ((NavigationPage)ZXingScannerPage.OpenPages.Last().Parent).ToolbarItems[0].Text);
+            Do("scan-cancel");
         }
 
         [Theory]
