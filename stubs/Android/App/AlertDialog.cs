@@ -47,6 +47,12 @@ namespace Android.App
         {
             if (IsShowing)
                 return;
+            // A window needs a live activity; Android refuses one for a destroyed activity.
+            if (Context is Activity activity && activity.IsDestroyed)
+            {
+                Phone.Report("dialog", $"not shown, its activity is gone: {Describe()}");
+                return;
+            }
             IsShowing = true;
             lock (Phone.Dialogs)
             {
