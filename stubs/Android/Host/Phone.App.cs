@@ -127,7 +127,7 @@ namespace Android.Host
         }
 
         /// <summary>Creates the app's process: its [Application] class (or Application) and its OnCreate.</summary>
-        private static void EnsureProcess()
+        internal static void EnsureProcess()
         {
             if (Application != null)
                 return;

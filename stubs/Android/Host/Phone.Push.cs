@@ -54,7 +54,7 @@ namespace Android.Host
             var message = new RemoteMessage(messageId, "firebase", data, notification);
             Report("push", $"message {messageId} received: {(notification != null ? $"notification \"{title}\" \"{body}\", " : "")}data {{{string.Join(", ", message.Data.Select(pair => $"{pair.Key}={pair.Value}"))}}}");
 
-            RunOnMain(EnsurePushProcess);
+            RunOnMain(EnsureProcess);
             if (notification != null && !IsAppInForeground)
                 RunOnMain(() => ShowFirebaseNotification(message));
             else
@@ -76,7 +76,7 @@ namespace Android.Host
                 token = _pushToken;
             }
             Report("push", $"token refreshed: {token}");
-            RunOnMain(EnsurePushProcess);
+            RunOnMain(EnsureProcess);
             RunFirebaseService(InstanceIdEventAction, service => service.OnNewToken(token));
             RunUntilIdle();
             return token;
@@ -86,7 +86,7 @@ namespace Android.Host
         public static void DeletePushMessages()
         {
             Report("push", "pending messages deleted");
-            RunOnMain(EnsurePushProcess);
+            RunOnMain(EnsureProcess);
             RunFirebaseService(MessagingEventAction, service => service.OnDeletedMessages());
             RunUntilIdle();
         }
@@ -128,19 +128,6 @@ namespace Android.Host
         }
 
         private static string NewPushToken() => $"fcm:{Guid.NewGuid():N}";
-
-        // Firebase runs in the app's process, so a message starts it when it is not running (its
-        // [Application] class and OnCreate, as the launcher would).
-        private static void EnsurePushProcess()
-        {
-            if (Application != null)
-                return;
-            var type = AppAssemblies.SelectMany(assembly => assembly.GetTypes())
-                .FirstOrDefault(t => typeof(Android.App.Application).IsAssignableFrom(t) && t.GetCustomAttributes(typeof(Android.App.ApplicationAttribute), false).Length > 0);
-            Application = type == null ? new Android.App.Application() : (Android.App.Application)Activator.CreateInstance(type, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
-            Report("app", $"process started ({Application.GetType().Name})");
-            Application.OnCreate();
-        }
 
         // What Firebase shows for a notification message while the app is in the background.
         private static void ShowFirebaseNotification(RemoteMessage message)
