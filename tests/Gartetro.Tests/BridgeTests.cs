@@ -20,7 +20,7 @@ namespace Gartetro.Tests
         public void BasicCallsShowReloadAndTellOwnPagesOfPauseAndResume()
         {
             Assert.Contains("{\"Method\":{\"MethodName\":\"appIsReady\",\"Area\":\"basic\"},\"Description\":null,\"Parameters\":[{\"Name\":\"statusBar\",\"Type\":\"statusBar object\",\"Required\":false}]}", Do("basic_getAvailableMethods"));
-            Assert.Contains("\"DeviceModel\":\"Pixel 7\",\"DeviceManufacturer\":\"Google\",\"NotificationFeatures\":15,\"PushTokenType\":1", Do("basic_getAppInfo"));
+            Assert.Contains("\"OsVersion\":\"14.0\",\"DeviceName\":\"Pixel 7\",\"DeviceModel\":\"Pixel 7\",\"DeviceManufacturer\":\"Google\",\"NotificationFeatures\":15,\"PushTokenType\":1", Do("basic_getAppInfo"));
             Do("basic_readyForWebClientConfiguration");
             Assert.True(GartetroApplication.Current.ApplicationEvents.IsReadyForWebClientConfiguration);
             Assert.False(WebView.HasContent);

@@ -36,6 +36,7 @@ namespace Gartetro.Tests
             Do("sdk 28");
             Do($"download {Page}report.pdf application/pdf");
             Assert.Empty(Phone.Downloads);
+            Do("deny");
             Do("grant");
             Assert.EndsWith("/Download/report.pdf", Opened.Intent.DataString);
         }

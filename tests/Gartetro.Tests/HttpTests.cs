@@ -43,9 +43,9 @@ namespace Gartetro.Tests
         }
 
         [Theory]
-        [InlineData("/download/report.pdf", "close")]
-        [InlineData("/status/404", null)]
-        public void HeadersWithCookies(string path, string connection)
+        [InlineData("/download/report.pdf", "close", "application/pdf", 15L, "report.pdf")]
+        [InlineData("/status/404", null, null, null, null)]
+        public void HeadersWithCookies(string path, string connection, string type, long? length, string file)
         {
             var request = Request;
             request.Headers["Connection"] = "close";
@@ -53,6 +53,9 @@ namespace Gartetro.Tests
             Assert.Equal("HEAD", Received(path).Method);
             Assert.Equal("a=1; b=2", Received(path).Headers["Cookie"]);
             Assert.Equal(connection, headers.GetValueOrDefault("Connection"));
+            Assert.Equal(type, HttpUtility.GetContentType(headers));
+            Assert.Equal(length, HttpUtility.GetContentLength(headers));
+            Assert.Equal(file, HttpUtility.GetContentDisposition(headers)?.FileName);
         }
 
         [Fact]

@@ -228,8 +228,8 @@ namespace Gartetro.Utils
         }
 
         /// <summary>
-        /// Sends HEAD and keeps only the first value of each header. The dictionary is empty, not
-        /// null, when the status is not successful.
+        /// Sends HEAD and keeps only the first value of each header, content headers included. The
+        /// dictionary is empty, not null, when the status is not successful.
         /// </summary>
         public async static Task<Dictionary<string,string>> GetHeadersAsync(Uri uri, HttpUtilityRequest request)
         {
@@ -237,7 +237,7 @@ namespace Gartetro.Utils
             var response = await GetResponse(uri, HttpMethod.Head, request);
             if (response.IsSuccessStatusCode)
             {
-                foreach(var headerValue in response.Headers)
+                foreach(var headerValue in response.Headers.Concat(response.Content.Headers))
                 {
                     headers.Add(headerValue.Key, headerValue.Value.FirstOrDefault());
                 }

@@ -477,10 +477,12 @@ namespace GarbeVia.Droid
 			{
 				if (_mFileDownloadContext != null)
 				{
-					HandleDownloadAsync(_mFileDownloadContext, _mFileDownloadFromUrl, _mFileDownloadToFilename);
+					Context context = _mFileDownloadContext;
+					string fromUrl = _mFileDownloadFromUrl, toFilename = _mFileDownloadToFilename;
 					_mFileDownloadContext = null;
 					_mFileDownloadFromUrl = null;
 					_mFileDownloadToFilename = null;
+					HandleDownloadAsync(context, fromUrl, toFilename);
 				}
 			}
 			else if (requestCode == REQUEST_PERMISSION_GEOLOCATION)

@@ -52,9 +52,9 @@ namespace Gartetro.Droid.Core
             {
                 try
                 {
-                    // System.Version needs at least two components, so a release like "13" throws
-                    // and falls back to 0.0.
-                    return new Version(Build.VERSION.Release);
+                    // System.Version needs at least two components, so a release like "13" reads
+                    // as 13.0; a release that still does not parse falls back to 0.0.
+                    return new Version(Build.VERSION.Release.Contains(".") ? Build.VERSION.Release : Build.VERSION.Release + ".0");
                 }
                 catch
                 {
