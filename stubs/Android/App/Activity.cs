@@ -21,17 +21,9 @@ namespace Android.App
         {
         }
 
-        public Activity(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-        {
-        }
-
         public Intent Intent { get; set; }
 
-        public Application Application => Phone.Application;
-
         public Window Window => _window ?? (_window = new Window(this));
-
-        public ComponentName ComponentName => new ComponentName(PackageName, GetType().FullName);
 
         /// <summary>Where the lifecycle is now.</summary>
         public ActivityState State { get; internal set; } = ActivityState.Initialized;
@@ -204,7 +196,6 @@ namespace Android.App
     public enum Result
     {
         Canceled = 0,
-        Ok = -1,
-        FirstUser = 1
+        Ok = -1
     }
 }

@@ -23,16 +23,7 @@ namespace Android.App
     public enum Importance
     {
         Foreground = 100,
-        ForegroundService = 125,
-        Visible = 200,
-        Perceptible = 230,
-        Service = 300,
-        TopSleeping = 325,
-        CantSaveState = 350,
-        Cached = 400,
-        Background = 400,
-        Empty = 500,
-        Gone = 1000
+        Background = 400
     }
 
     public class KeyguardManager : Java.Lang.Object
@@ -43,7 +34,5 @@ namespace Android.App
 
         /// <summary>True when the device is secured with a PIN, pattern or password.</summary>
         public bool IsDeviceSecure => Android.Host.Phone.DeviceSecure;
-
-        public bool IsKeyguardSecure => Android.Host.Phone.DeviceSecure;
     }
 }

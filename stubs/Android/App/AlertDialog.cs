@@ -24,23 +24,15 @@ namespace Android.App
 
         public bool Cancelable { get; private set; } = true;
 
-        public bool CanceledOnTouchOutside { get; private set; } = true;
-
         public void SetTitle(string title)
         {
             Title = title;
-        }
-
-        public void SetCancelable(bool flag)
-        {
-            Cancelable = flag;
         }
 
         public void SetCanceledOnTouchOutside(bool cancel)
         {
             if (cancel)
                 Cancelable = true;
-            CanceledOnTouchOutside = cancel;
         }
 
         public virtual void Show()
@@ -102,9 +94,6 @@ namespace Android.App
         /// <summary>The negative button (BUTTON_NEGATIVE), as the old setButton2 did.</summary>
         public void SetButton2(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Negative, text, handler);
 
-        /// <summary>The neutral button (BUTTON_NEUTRAL), as the old setButton3 did.</summary>
-        public void SetButton3(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(DialogButtonType.Neutral, text, handler);
-
         public void SetButton(DialogButtonType whichButton, string text, EventHandler<DialogClickEventArgs> handler)
         {
             _buttons[whichButton] = (text, handler);
@@ -144,46 +133,15 @@ namespace Android.App
         public class Builder : Java.Lang.Object
         {
             private readonly Context _context;
-            private string _title;
-            private string _message;
-            private bool _cancelable = true;
 
             public Builder(Context context)
             {
                 _context = context;
             }
 
-            public Builder SetTitle(string title)
-            {
-                _title = title;
-                return this;
-            }
-
-            public Builder SetMessage(string message)
-            {
-                _message = message;
-                return this;
-            }
-
-            public Builder SetCancelable(bool cancelable)
-            {
-                _cancelable = cancelable;
-                return this;
-            }
-
             public AlertDialog Create()
             {
                 var dialog = new AlertDialog(_context);
-                dialog.SetTitle(_title);
-                dialog.SetMessage(_message);
-                dialog.SetCancelable(_cancelable);
-                return dialog;
-            }
-
-            public AlertDialog Show()
-            {
-                var dialog = Create();
-                dialog.Show();
                 return dialog;
             }
         }

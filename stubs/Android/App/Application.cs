@@ -53,7 +53,6 @@ namespace Android.App
             void OnActivityDestroyed(Activity activity);
             void OnActivityPaused(Activity activity);
             void OnActivityResumed(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
             void OnActivityStarted(Activity activity);
             void OnActivityStopped(Activity activity);
         }
@@ -63,10 +62,6 @@ namespace Android.App
     public class Service : ContextWrapper
     {
         public Service()
-        {
-        }
-
-        public Service(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 

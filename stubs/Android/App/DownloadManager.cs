@@ -16,7 +16,6 @@ namespace Android.App
     public class DownloadManager : Java.Lang.Object
     {
         public const string ActionDownloadComplete = "android.intent.action.DOWNLOAD_COMPLETE";
-        public const string ActionNotificationClicked = "android.intent.action.DOWNLOAD_NOTIFICATION_CLICKED";
         public const string ExtraDownloadId = "extra_download_id";
         public const string ColumnId = "_id";
         public const string ColumnTitle = "title";
@@ -93,10 +92,6 @@ namespace Android.App
 
             public string Title { get; private set; }
 
-            public string Description { get; private set; }
-
-            public string MimeType { get; private set; }
-
             /// <summary>The file the download is written to, or null for the device's own cache.</summary>
             public string Destination { get; private set; }
 
@@ -109,18 +104,6 @@ namespace Android.App
             public Request SetTitle(string title)
             {
                 Title = title;
-                return this;
-            }
-
-            public Request SetDescription(string description)
-            {
-                Description = description;
-                return this;
-            }
-
-            public Request SetMimeType(string mimeType)
-            {
-                MimeType = mimeType;
                 return this;
             }
 
@@ -220,7 +203,7 @@ namespace Android.App
                                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                                 File.WriteAllBytes(path, bytes);
                                 TotalBytes = BytesSoFar = bytes.Length;
-                                MediaType = Request.MimeType ?? response.Content.Headers.ContentType?.MediaType;
+                                MediaType = response.Content.Headers.ContentType?.MediaType;
                                 LocalPath = path;
                                 LocalUri = "file://" + path;
                                 Status = DownloadStatus.Successful;
@@ -263,7 +246,6 @@ namespace Android.App
     {
         Pending = 1,
         Running = 2,
-        Paused = 4,
         Successful = 8,
         Failed = 16
     }
@@ -271,8 +253,6 @@ namespace Android.App
     public enum DownloadVisibility
     {
         Visible = 0,
-        VisibleNotifyCompleted = 1,
-        Hidden = 2,
-        VisibleNotifyOnlyCompletion = 3
+        VisibleNotifyCompleted = 1
     }
 }

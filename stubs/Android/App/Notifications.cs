@@ -2,8 +2,6 @@
 // PendingIntent: notifications posted by the app are kept in Android.Host.Phone.Notifications and
 // reported (area "notification"); the person can tap one (Phone.TapNotification), which sends its
 // content PendingIntent.
-using System.Collections.Generic;
-using System.Linq;
 using Android.Content;
 using Android.Host;
 using Android.OS;
@@ -47,33 +45,21 @@ namespace Android.App
     [System.Flags]
     public enum NotificationFlags
     {
-        ShowLights = 0x1,
-        OngoingEvent = 0x2,
-        OnlyAlertOnce = 0x8,
         AutoCancel = 0x10,
-        NoClear = 0x20,
-        ForegroundService = 0x40,
         HighPriority = 0x80
     }
 
     [System.Flags]
     public enum NotificationDefaults
     {
-        Sound = 0x1,
-        Vibrate = 0x2,
-        Lights = 0x4,
         All = -1
     }
 
     public enum NotificationImportance
     {
-        Unspecified = -1000,
         None = 0,
-        Min = 1,
-        Low = 2,
         Default = 3,
-        High = 4,
-        Max = 5
+        High = 4
     }
 
     public class NotificationChannel : Java.Lang.Object
@@ -137,35 +123,9 @@ namespace Android.App
             }
         }
 
-        public NotificationChannel GetNotificationChannel(string channelId)
-        {
-            lock (Phone.NotificationChannels)
-            {
-                return Phone.NotificationChannels.TryGetValue(channelId, out var channel) ? channel : null;
-            }
-        }
-
-        /// <summary>False when the person has not granted POST_NOTIFICATIONS (API 33).</summary>
-        public bool AreNotificationsEnabled() => Phone.SdkInt < 33 || Phone.IsPermissionGranted(Android.Manifest.Permission.PostNotifications);
-
         public void Notify(int id, Notification notification) => Notify(null, id, notification);
 
         public void Notify(string tag, int id, Notification notification) => Phone.PostNotification(tag, id, notification);
-
-        public void Cancel(int id) => Cancel(null, id);
-
-        public void Cancel(string tag, int id) => Phone.CancelNotification(tag, id);
-
-        public void CancelAll()
-        {
-            List<PostedNotification> all;
-            lock (Phone.Notifications)
-            {
-                all = Phone.Notifications.ToList();
-            }
-            foreach (var posted in all)
-                Phone.CancelNotification(posted.Tag, posted.Id);
-        }
     }
 
     /// <summary>An intent the device sends for the app later (here: starting an activity).</summary>
@@ -184,8 +144,6 @@ namespace Android.App
 
         public PendingIntentFlags Flags { get; }
 
-        public string CreatorPackage => Phone.Manifest.Package;
-
         /// <summary>From API 31 a PendingIntent must say whether it is mutable, as on Android.</summary>
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
@@ -193,9 +151,6 @@ namespace Android.App
                 throw new Java.Lang.IllegalArgumentException($"{context.PackageName}: Targeting S+ (version 31 and above) requires that one of FLAG_IMMUTABLE or FLAG_MUTABLE be specified when creating a PendingIntent.");
             return new PendingIntent(requestCode, new Intent(intent), flags);
         }
-
-        /// <summary>Starts the activity intent from outside the app, as the system does.</summary>
-        public void Send() => Phone.SendPendingIntent(this);
     }
 
     [System.Flags]
@@ -204,8 +159,6 @@ namespace Android.App
         Mutable = 0x2000000,
         Immutable = 0x4000000,
         OneShot = 0x40000000,
-        NoCreate = 0x20000000,
-        CancelCurrent = 0x10000000,
         UpdateCurrent = 0x8000000
     }
 }

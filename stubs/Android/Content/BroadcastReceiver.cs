@@ -11,9 +11,6 @@ namespace Android.Content
 
     public class IntentFilter : Java.Lang.Object
     {
-        public IntentFilter()
-        {
-        }
 
         public IntentFilter(string action)
         {
@@ -33,8 +30,5 @@ namespace Android.Content
     {
         public bool Enabled { get; set; }
         public bool Exported { get; set; }
-        public string Name { get; set; }
-        public string Permission { get; set; }
-        public string Label { get; set; }
     }
 }

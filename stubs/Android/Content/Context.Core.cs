@@ -23,8 +23,6 @@ namespace Android.Content
         /// <summary>The app's private files folder.</summary>
         public virtual Java.IO.File FilesDir => Phone.Folder(System.IO.Path.Combine(Phone.DataDirectory, "files"));
 
-        public virtual Java.IO.File CacheDir => Phone.Folder(System.IO.Path.Combine(Phone.DataDirectory, "cache"));
-
         /// <summary>The app's folder on shared storage (Android/data/&lt;package&gt;/files[/type]).</summary>
         public virtual Java.IO.File GetExternalFilesDir(string type)
         {
@@ -50,9 +48,7 @@ namespace Android.Content
     [System.Flags]
     public enum ReceiverFlags
     {
-        VisibleToInstantApps = 0x1,
-        Exported = 0x2,
-        NotExported = 0x4
+        Exported = 0x2
     }
 
     /// <summary>Stand-in for android.content.ContentResolver: the app's access to content providers.</summary>
@@ -114,9 +110,6 @@ namespace Android.Content
     /// <summary>Stand-in for android.content.DialogInterface: a dialog that a button click or cancel reaches.</summary>
     public interface IDialogInterface
     {
-        void Dismiss();
-
-        void Cancel();
     }
 
     public class DialogClickEventArgs : System.EventArgs

@@ -221,27 +221,9 @@ namespace Android.Content
 {
     public partial class Intent : Android.OS.IParcelable
     {
-        public Intent(string action, Android.Net.Uri uri, Context packageContext, System.Type type) : this(action, uri)
-        {
-            SetClassName(packageContext, type);
-        }
-
-        public Intent(Context packageContext, System.Type type)
-        {
-            SetClassName(packageContext, type);
-        }
-
-        private void SetClassName(Context packageContext, System.Type type)
-        {
-            Component = new ComponentName(packageContext.PackageName, type.FullName);
-        }
 
         /// <summary>Several results (such as picked files), or null.</summary>
         public ClipData ClipData { get; set; }
-
-        public int GetIntExtra(string name, int defaultValue) => _extras?.Get(name) is int value ? value : defaultValue;
-
-        public bool GetBooleanExtra(string name, bool defaultValue) => _extras?.Get(name) is bool value ? value : defaultValue;
 
         public bool HasExtra(string name) => _extras?.ContainsKey(name) == true;
 

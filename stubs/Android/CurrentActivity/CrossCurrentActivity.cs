@@ -9,8 +9,6 @@ namespace Plugin.CurrentActivity
     {
         Activity Activity { get; set; }
 
-        Application AppContext { get; }
-
         void Init(Application application);
 
         void Init(Activity activity, Bundle bundle);

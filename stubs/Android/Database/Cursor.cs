@@ -7,19 +7,12 @@ namespace Android.Database
 {
     public interface ICursor : IDisposable
     {
-        int Count { get; }
 
         bool MoveToFirst();
-
-        bool MoveToNext();
 
         int GetColumnIndex(string columnName);
 
         string GetString(int columnIndex);
-
-        long GetLong(int columnIndex);
-
-        int GetInt(int columnIndex);
 
         void Close();
     }
@@ -44,8 +37,6 @@ namespace Android.Database
             _rows.Add(columnValues);
         }
 
-        public int Count => _rows.Count;
-
         public bool MoveToFirst()
         {
             CheckOpen();
@@ -53,21 +44,9 @@ namespace Android.Database
             return _rows.Count > 0;
         }
 
-        public bool MoveToNext()
-        {
-            CheckOpen();
-            if (_position < _rows.Count)
-                _position++;
-            return _position < _rows.Count;
-        }
-
         public int GetColumnIndex(string columnName) => Array.IndexOf(_columns, columnName);
 
         public string GetString(int columnIndex) => Value(columnIndex)?.ToString();
-
-        public long GetLong(int columnIndex) => Convert.ToInt64(Value(columnIndex) ?? 0L);
-
-        public int GetInt(int columnIndex) => Convert.ToInt32(Value(columnIndex) ?? 0);
 
         public void Close()
         {

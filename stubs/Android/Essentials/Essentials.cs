@@ -35,7 +35,6 @@ namespace Xamarin.Essentials
 
     public static class Browser
     {
-        public static Task OpenAsync(string uri) => OpenAsync(new Uri(uri));
 
         public static Task OpenAsync(Uri uri)
         {
@@ -65,8 +64,6 @@ namespace Xamarin.Essentials
             Phone.Report("launcher", uri.OriginalString);
             return Task.FromResult(true);
         }
-
-        public static Task<bool> TryOpenAsync(string uri) => TryOpenAsync(new Uri(uri));
     }
 
     public static class DeviceDisplay

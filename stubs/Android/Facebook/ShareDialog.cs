@@ -126,9 +126,7 @@ namespace Xamarin.Facebook.Share.Widget
         public enum Mode
         {
             Automatic,
-            Native,
-            Web,
-            Feed
+            Native
         }
     }
 }

@@ -11,7 +11,6 @@ namespace Xamarin.Forms.Platform.Android
 {
     public interface IVisualElementRenderer : IDisposable
     {
-        VisualElement Element { get; }
 
         AView View { get; }
 
@@ -44,8 +43,6 @@ namespace Xamarin.Forms.Platform.Android
         public TView Element { get; private set; }
 
         public TNativeView Control { get; private set; }
-
-        VisualElement IVisualElementRenderer.Element => Element;
 
         AView IVisualElementRenderer.View => this;
 
@@ -110,10 +107,6 @@ namespace Xamarin.Forms
     public sealed class ExportRendererAttribute : HandlerAttribute
     {
         public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
-        {
-        }
-
-        public ExportRendererAttribute(Type handler, Type target, Type[] supportedVisuals) : base(handler, target, supportedVisuals)
         {
         }
     }

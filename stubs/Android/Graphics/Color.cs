@@ -3,13 +3,6 @@ namespace Android.Graphics
 {
     public struct Color
     {
-        public Color(int argb)
-        {
-            A = (byte)(argb >> 24);
-            R = (byte)(argb >> 16);
-            G = (byte)(argb >> 8);
-            B = (byte)argb;
-        }
 
         public Color(int r, int g, int b) : this(r, g, b, 255)
         {
@@ -30,13 +23,6 @@ namespace Android.Graphics
 
         public static Color Black => new Color(0, 0, 0);
         public static Color White => new Color(255, 255, 255);
-        public static Color Transparent => new Color(0, 0, 0, 0);
-
-        public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
-
-        public int ToArgb() => (A << 24) | (R << 16) | (G << 8) | B;
-
-        public static implicit operator int(Color color) => color.ToArgb();
 
         /// <summary>As #AARRGGBB.</summary>
         public override string ToString() => $"#{A:X2}{R:X2}{G:X2}{B:X2}";

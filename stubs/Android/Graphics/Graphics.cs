@@ -13,24 +13,6 @@ namespace Android.Graphics
         {
             if (array.Length < 20)
                 throw new System.IndexOutOfRangeException("array must hold 20 values");
-            Matrix = (float[])array.Clone();
-        }
-
-        public float[] Matrix { get; }
-
-        /// <summary>The colour that results from filtering the given one.</summary>
-        public Color Apply(Color color)
-        {
-            float[] input = { color.R, color.G, color.B, color.A };
-            var output = new byte[4];
-            for (int row = 0; row < 4; row++)
-            {
-                float value = Matrix[row * 5 + 4];
-                for (int column = 0; column < 4; column++)
-                    value += Matrix[row * 5 + column] * input[column];
-                output[row] = (byte)System.Math.Clamp(System.Math.Round(value), 0, 255);
-            }
-            return new Color(output[0], output[1], output[2], output[3]);
         }
     }
 

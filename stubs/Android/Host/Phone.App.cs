@@ -92,12 +92,6 @@ namespace Android.Host
             RunOnMain(() => StartOwnActivity(MainLauncherActivityType(), intent));
         }
 
-        /// <summary>A new intent for the running app (as a notification or link would bring it).</summary>
-        public static void NewIntent(Intent intent)
-        {
-            RunOnMain(() => StartOwnActivity(CurrentActivity?.GetType() ?? MainLauncherActivityType(), intent));
-        }
-
         /// <summary>The person opens a link that the app handles, while it runs.</summary>
         public static void OpenLink(string url)
         {

@@ -23,7 +23,6 @@ namespace Android.Host
     {
         private sealed class BiometricPromptShown
         {
-            public string Title;
             public string NegativeButtonText;
             public BiometricPrompt.AuthenticationCallback Callback;
         }
@@ -37,18 +36,6 @@ namespace Android.Host
         /// a biometric is enrolled, else one of its error codes (e.g. 11 none enrolled, 12 no hardware).
         /// </summary>
         public static int BiometricStatus { get; set; } = BiometricManager.BiometricSuccess;
-
-        /// <summary>The title of the biometric prompt on screen, or null when none is shown.</summary>
-        public static string BiometricPromptTitle
-        {
-            get
-            {
-                lock (_biometricLock)
-                {
-                    return _biometricPrompt?.Title;
-                }
-            }
-        }
 
         /// <summary>
         /// The person's answer to the biometric prompt on screen. When no prompt is shown yet, it is
@@ -87,7 +74,7 @@ namespace Android.Host
             (BiometricAnswer Answer, int ErrorCode, string ErrorMessage)? answer = null;
             lock (_biometricLock)
             {
-                _biometricPrompt = new BiometricPromptShown { Title = title, NegativeButtonText = negativeButtonText, Callback = callback };
+                _biometricPrompt = new BiometricPromptShown { NegativeButtonText = negativeButtonText, Callback = callback };
                 if (_biometricAnswers.Count > 0)
                     answer = _biometricAnswers.Dequeue();
             }

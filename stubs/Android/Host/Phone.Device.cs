@@ -1,6 +1,5 @@
 // The device's own settings and state that the host sets and reads: Android version, model,
 // screen, language, lock screen, location switches, storage, and the installed app's resources.
-using System;
 using System.IO;
 using Android.Content;
 using Android.Content.Res;
@@ -88,16 +87,6 @@ namespace Android.Host
             Report("device", $"language {Java.Util.Locale.Default.ToLanguageTag()}");
         }
 
-        /// <summary>The screen's size in pixels when held upright, and its density.</summary>
-        public static void SetScreen(int widthPixels, int heightPixels, float density)
-        {
-            bool landscape = Configuration.Orientation == Orientation.Landscape;
-            DisplayMetrics.WidthPixels = landscape ? Math.Max(widthPixels, heightPixels) : Math.Min(widthPixels, heightPixels);
-            DisplayMetrics.HeightPixels = landscape ? Math.Min(widthPixels, heightPixels) : Math.Max(widthPixels, heightPixels);
-            DisplayMetrics.Density = density;
-            UpdateConfigurationSize();
-        }
-
         private static void UpdateConfigurationSize()
         {
             Configuration.ScreenWidthDp = (int)(DisplayMetrics.WidthPixels / DisplayMetrics.Density);
@@ -112,16 +101,6 @@ namespace Android.Host
                 return;
             GpsEnabled = enabled;
             Report("location", $"gps {(enabled ? "on" : "off")}");
-            RunOnMain(() => SendBroadcast(new Intent(Android.Locations.LocationManager.ProvidersChangedAction)));
-        }
-
-        /// <summary>The person switches network location; Android broadcasts PROVIDERS_CHANGED.</summary>
-        public static void SetNetworkLocation(bool enabled)
-        {
-            if (NetworkLocationEnabled == enabled)
-                return;
-            NetworkLocationEnabled = enabled;
-            Report("location", $"network {(enabled ? "on" : "off")}");
             RunOnMain(() => SendBroadcast(new Intent(Android.Locations.LocationManager.ProvidersChangedAction)));
         }
 

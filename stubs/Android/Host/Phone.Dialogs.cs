@@ -34,24 +34,6 @@ namespace Android.Host
             });
         }
 
-        /// <summary>The person touches outside the top dialog: it is cancelled when it allows that.</summary>
-        public static void TouchOutsideDialog()
-        {
-            RunOnMain(() =>
-            {
-                Dialog dialog;
-                lock (Dialogs)
-                {
-                    dialog = Dialogs.LastOrDefault();
-                }
-                if (dialog != null && dialog.CanceledOnTouchOutside)
-                {
-                    Report("dialog", $"cancelled \"{dialog.Title}\"");
-                    dialog.Cancel();
-                }
-            });
-        }
-
         private static void ResetShown()
         {
             lock (Dialogs)

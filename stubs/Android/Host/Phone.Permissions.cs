@@ -82,16 +82,6 @@ namespace Android.Host
             Report("permission", $"granted {permission}");
         }
 
-        /// <summary>The person revokes the permission in the app's settings.</summary>
-        public static void RevokePermission(string permission)
-        {
-            lock (_granted)
-            {
-                _granted.Remove(permission);
-            }
-            Report("permission", $"revoked {permission}");
-        }
-
         internal static bool WasPermissionDenied(string permission)
         {
             lock (_granted)

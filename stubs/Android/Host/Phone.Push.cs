@@ -82,15 +82,6 @@ namespace Android.Host
             return token;
         }
 
-        /// <summary>Firebase dropped messages that waited too long: the messaging service is told.</summary>
-        public static void DeletePushMessages()
-        {
-            Report("push", "pending messages deleted");
-            RunOnMain(EnsureProcess);
-            RunFirebaseService(MessagingEventAction, service => service.OnDeletedMessages());
-            RunUntilIdle();
-        }
-
         /// <summary>FirebaseMessaging.GetToken: the current token, or a new one when there is none.</summary>
         internal static string GetOrIssuePushToken()
         {

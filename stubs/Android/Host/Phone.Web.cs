@@ -202,7 +202,7 @@ namespace Android.Host
             var view = RequireWebView();
             OnMainUntilIdle(() =>
             {
-                var request = new WebResourceRequest(url, true, userGesture, "GET", null, false);
+                var request = new WebResourceRequest(url, userGesture);
                 if (view.WebViewClient.ShouldOverrideUrlLoading(view, request))
                 {
                     Report("web", $"link {url} taken by the app");
@@ -343,10 +343,6 @@ namespace Android.Host
 
         private sealed class CustomViewCallback : Java.Lang.Object, WebChromeClient.ICustomViewCallback
         {
-            public void OnCustomViewHidden()
-            {
-                Report("web", "full-screen view hidden");
-            }
         }
 
         /// <summary>

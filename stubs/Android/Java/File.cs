@@ -15,15 +15,9 @@ namespace Java.IO
             AbsolutePath = System.IO.Path.GetFullPath(path);
         }
 
-        public File(File parent, string child) : this(System.IO.Path.Combine(parent.AbsolutePath, child))
-        {
-        }
-
         public string AbsolutePath { get; }
 
         public string Path => AbsolutePath;
-
-        public string Name => System.IO.Path.GetFileName(AbsolutePath);
 
         public bool Exists() => System.IO.File.Exists(AbsolutePath) || System.IO.Directory.Exists(AbsolutePath);
 
@@ -35,16 +29,6 @@ namespace Java.IO
                 return false;
             System.IO.Directory.CreateDirectory(AbsolutePath);
             return true;
-        }
-
-        public bool Delete()
-        {
-            if (System.IO.File.Exists(AbsolutePath))
-            {
-                System.IO.File.Delete(AbsolutePath);
-                return true;
-            }
-            return false;
         }
 
         /// <summary>Creates a new empty file in the folder (the system's temp folder when null).</summary>

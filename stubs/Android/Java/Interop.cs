@@ -7,9 +7,6 @@ namespace Java.Interop
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor, AllowMultiple = false)]
     public sealed class ExportAttribute : Attribute
     {
-        public ExportAttribute()
-        {
-        }
 
         public ExportAttribute(string name)
         {

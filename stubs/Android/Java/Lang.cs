@@ -36,9 +36,6 @@ namespace Java.Lang
 
     public class SecurityException : RuntimeException
     {
-        public SecurityException(string message) : base(message)
-        {
-        }
     }
 
     public class IllegalArgumentException : RuntimeException

@@ -13,11 +13,6 @@ namespace Java.Util
             Time = DateTimeOffset.Now.ToUnixTimeMilliseconds();
         }
 
-        public Date(long milliseconds)
-        {
-            Time = milliseconds;
-        }
-
         /// <summary>Milliseconds since 1970-01-01 UTC.</summary>
         public long Time { get; }
 

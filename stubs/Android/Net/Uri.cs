@@ -23,10 +23,6 @@ namespace Android.Net
 
         public string Path => Parsed?.AbsolutePath;
 
-        public string Query => Parsed?.Query.TrimStart('?');
-
-        public string LastPathSegment => Parsed?.Segments[^1].TrimEnd('/');
-
         public override string ToString() => _text;
 
         public override bool Equals(object obj) => obj is Uri other && other._text == _text;

@@ -7,7 +7,5 @@ namespace Android.OS
     {
         /// <summary>An array of parcelables put under the key (such as intents), or null.</summary>
         public IParcelable[] GetParcelableArray(string key) => (Get(key) as object[])?.OfType<IParcelable>().ToArray();
-
-        public IParcelable GetParcelable(string key) => Get(key) as IParcelable;
     }
 }

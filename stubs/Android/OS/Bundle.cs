@@ -16,8 +16,6 @@ namespace Android.OS
             PutAll(other);
         }
 
-        public bool IsEmpty => _values.Count == 0;
-
         public ICollection<string> KeySet() => new List<string>(_values.Keys);
 
         public bool ContainsKey(string key) => _values.ContainsKey(key);

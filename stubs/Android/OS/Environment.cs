@@ -5,9 +5,6 @@ namespace Android.OS
     public static class Environment
     {
         public const string DirectoryDownloads = "Download";
-        public const string DirectoryPictures = "Pictures";
-        public const string DirectoryMovies = "Movies";
-        public const string DirectoryDocuments = "Documents";
 
         public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(Android.Host.Phone.ExternalStorageDirectory);
 

@@ -24,12 +24,8 @@ namespace Android.OS
 
         public static Looper MainLooper { get; } = new Looper();
 
-        public static Looper MyLooper() => MainLooper.IsCurrentThread ? MainLooper : null;
-
         /// <summary>True on the thread that is running the loop now.</summary>
         public bool IsCurrentThread => _thread == Thread.CurrentThread;
-
-        public SynchronizationContext SynchronizationContext => _context;
 
         public void Post(Action work, long delayMillis = 0)
         {

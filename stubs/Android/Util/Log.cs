@@ -6,10 +6,6 @@ namespace Android.Util
     {
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
 
-        public static int Info(string tag, string msg) => Write("I", tag, msg);
-
-        public static int Warn(string tag, string msg) => Write("W", tag, msg);
-
         public static int Error(string tag, string msg) => Write("E", tag, msg);
 
         private static int Write(string level, string tag, string msg)

@@ -57,8 +57,6 @@ namespace Android.Views
         /// <summary>This view or the first view below it with the id, or null.</summary>
         public T FindViewById<T>(int id) where T : View => FindView(id) as T;
 
-        public View FindViewById(int id) => FindView(id);
-
         internal virtual View FindView(int id) => Id == id ? this : null;
     }
 
@@ -77,16 +75,9 @@ namespace Android.Views
             return null;
         }
 
-        public virtual void AddView(View child, LayoutParams layoutParams)
-        {
-            child.LayoutParameters = layoutParams;
-            AddView(child);
-        }
-
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)
             {
@@ -110,7 +101,6 @@ namespace Android.Views
     public enum LayerType
     {
         None = 0,
-        Software = 1,
         Hardware = 2
     }
 
@@ -118,15 +108,6 @@ namespace Android.Views
     public enum SystemUiFlags
     {
         Visible = 0,
-        LowProfile = 0x1,
-        HideNavigation = 0x2,
-        Fullscreen = 0x4,
-        LightNavigationBar = 0x10,
-        LayoutStable = 0x100,
-        LayoutHideNavigation = 0x200,
-        LayoutFullscreen = 0x400,
-        Immersive = 0x800,
-        ImmersiveSticky = 0x1000,
         LightStatusBar = 0x2000
     }
 
@@ -135,16 +116,6 @@ namespace Android.Views
     {
         NoGravity = 0,
         CenterHorizontal = 0x1,
-        Left = 0x3,
-        Right = 0x5,
-        FillHorizontal = 0x7,
-        CenterVertical = 0x10,
-        Top = 0x30,
-        Bottom = 0x50,
-        FillVertical = 0x70,
-        Center = 0x11,
-        Fill = 0x77,
-        Start = 0x800003,
-        End = 0x800005
+        Bottom = 0x50
     }
 }

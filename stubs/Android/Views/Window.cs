@@ -34,8 +34,6 @@ namespace Android.Views
             }
         }
 
-        public WindowManagerFlags Flags => _appliedFlags;
-
         public Color StatusBarColor { get; private set; } = Color.Black;
 
         public void AddFlags(WindowManagerFlags flags)
@@ -47,12 +45,6 @@ namespace Android.Views
         public void ClearFlags(WindowManagerFlags flags)
         {
             _attributes.Flags &= ~flags;
-            Apply();
-        }
-
-        public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask)
-        {
-            _attributes.Flags = (_attributes.Flags & ~mask) | (flags & mask);
             Apply();
         }
 
@@ -101,19 +93,8 @@ namespace Android.Views
     [System.Flags]
     public enum WindowManagerFlags
     {
-        AllowLockWhileScreenOn = 0x1,
-        DimBehind = 0x2,
-        NotFocusable = 0x8,
-        NotTouchable = 0x10,
-        KeepScreenOn = 0x80,
-        LayoutInScreen = 0x100,
-        LayoutNoLimits = 0x200,
         Fullscreen = 0x400,
-        ForceNotFullscreen = 0x800,
-        Secure = 0x2000,
-        HardwareAccelerated = 0x1000000,
         TranslucentStatus = 0x4000000,
-        TranslucentNavigation = 0x8000000,
         DrawsSystemBarBackgrounds = unchecked((int)0x80000000)
     }
 }

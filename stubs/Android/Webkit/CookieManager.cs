@@ -26,8 +26,6 @@ namespace Android.Webkit
             _accept = accept;
         }
 
-        public bool AcceptCookie() => _accept;
-
         public void SetAcceptThirdPartyCookies(WebView webview, bool accept)
         {
             webview.AcceptThirdPartyCookies = accept;
@@ -68,14 +66,6 @@ namespace Android.Webkit
                     forHost.Remove(name);
                 else
                     forHost[name] = cookieValue;
-                Save();
-            }
-        }
-
-        public void Flush()
-        {
-            lock (_lock)
-            {
                 Save();
             }
         }

@@ -71,8 +71,6 @@ namespace Android.Webkit
         public string GetExtensionFromMimeType(string mimeType) =>
             Types.FirstOrDefault(t => t.Value == mimeType).Key;
 
-        public bool HasExtension(string extension) => extension != null && Types.ContainsKey(extension);
-
         /// <summary>The extension of the URL's file name ("" when it has none or is not plain).</summary>
         public static string GetFileExtensionFromUrl(string url)
         {

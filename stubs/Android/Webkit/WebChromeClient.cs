@@ -28,7 +28,6 @@ namespace Android.Webkit
 
         public interface ICustomViewCallback
         {
-            void OnCustomViewHidden();
         }
 
         public abstract class FileChooserParams : Java.Lang.Object
@@ -44,9 +43,7 @@ namespace Android.Webkit
     public enum ChromeFileChooserMode
     {
         Open = 0,
-        OpenMultiple = 1,
-        OpenFolder = 2,
-        Save = 3
+        OpenMultiple = 1
     }
 
     public class GeolocationPermissions : Java.Lang.Object

@@ -7,8 +7,7 @@ namespace Android.Webkit
         public enum RenderPriority
         {
             Normal = 0,
-            High = 1,
-            Low = 2
+            High = 1
         }
 
         internal const string DefaultUserAgent = "Mozilla/5.0 (Linux; Android 14; Pixel 7 Build/UQ1A.240205.004; wv) AppleWebKit/537.36 (KHTML, like Gecko) Version/4.0 Chrome/120.0.6099.230 Mobile Safari/537.36";
@@ -52,7 +51,6 @@ namespace Android.Webkit
     public enum MixedContentHandling
     {
         AlwaysAllow = 0,
-        NeverAllow = 1,
-        CompatibilityMode = 2
+        NeverAllow = 1
     }
 }

@@ -111,8 +111,6 @@ namespace Android.Webkit
 
         internal bool IsPaused { get; private set; }
 
-        internal bool IsDestroyed => _destroyed;
-
         public virtual void SetWebViewClient(WebViewClient client)
         {
             WebViewClient = client ?? new WebViewClient();
@@ -330,13 +328,13 @@ namespace Android.Webkit
         {
             if (id != _loadId)
                 return;
-            var request = new WebResourceRequest(url, true, hasGesture, "GET", headers, redirects > 0);
+            var request = new WebResourceRequest(url, hasGesture);
 
             if (result.Response != null && result.Response.StatusCode >= 300 && result.Response.StatusCode < 400 && result.Location != null && redirects < 20)
             {
                 var target = new Uri(new Uri(url), result.Location).ToString();
                 Phone.Report("web", $"{url} redirects to {target}");
-                var redirect = new WebResourceRequest(target, true, false, "GET", headers, true);
+                var redirect = new WebResourceRequest(target, false);
                 if (WebViewClient.ShouldOverrideUrlLoading(this, redirect))
                 {
                     Phone.Report("web", $"redirect to {target} taken by the app");
@@ -481,10 +479,6 @@ namespace Android.Webkit
         }
 
         public int CurrentIndex { get; }
-
-        public int Size => _urls.Count;
-
-        public WebHistoryItem CurrentItem => CurrentIndex >= 0 ? GetItemAtIndex(CurrentIndex) : null;
 
         public WebHistoryItem GetItemAtIndex(int index) => index >= 0 && index < _urls.Count ? new WebHistoryItem(_urls[index]) : null;
     }

@@ -46,31 +46,19 @@ namespace Android.Webkit
     public interface IWebResourceRequest
     {
         Android.Net.Uri Url { get; }
-        bool IsForMainFrame { get; }
-        bool IsRedirect { get; }
         bool HasGesture { get; }
-        string Method { get; }
-        IDictionary<string, string> RequestHeaders { get; }
     }
 
     internal sealed class WebResourceRequest : Java.Lang.Object, IWebResourceRequest
     {
-        public WebResourceRequest(string url, bool isForMainFrame, bool hasGesture, string method, IDictionary<string, string> headers, bool isRedirect)
+        public WebResourceRequest(string url, bool hasGesture)
         {
             Url = Android.Net.Uri.Parse(url);
-            IsForMainFrame = isForMainFrame;
             HasGesture = hasGesture;
-            Method = method;
-            RequestHeaders = headers ?? new Dictionary<string, string>();
-            IsRedirect = isRedirect;
         }
 
         public Android.Net.Uri Url { get; }
-        public bool IsForMainFrame { get; }
-        public bool IsRedirect { get; }
         public bool HasGesture { get; }
-        public string Method { get; }
-        public IDictionary<string, string> RequestHeaders { get; }
     }
 
     public class WebResourceResponse : Java.Lang.Object
@@ -111,19 +99,10 @@ namespace Android.Webkit
     {
         Unknown = -1,
         HostLookup = -2,
-        UnsupportedAuthScheme = -3,
-        Authentication = -4,
-        ProxyAuthentication = -5,
         Connect = -6,
-        Io = -7,
         Timeout = -8,
-        RedirectLoop = -9,
         UnsupportedScheme = -10,
-        FailedSslHandshake = -11,
-        BadUrl = -12,
-        File = -13,
-        FileNotFound = -14,
-        TooManyRequests = -15
+        BadUrl = -12
     }
 
     /// <summary>The answer to a certificate error: go on loading, or not.</summary>
@@ -136,8 +115,6 @@ namespace Android.Webkit
         {
             _answer = answer;
         }
-
-        public virtual void Proceed() => Answer(true);
 
         public virtual void Cancel() => Answer(false);
 

@@ -1,10 +1,7 @@
 // Stand-in for android.widget's layouts and TextView: the native views the renderers and toasts
 // build. They only hold their children and properties; nothing is drawn.
-using System;
 using Android.Content;
 using Android.Graphics;
-using Android.Runtime;
-using Android.Util;
 using Android.Views;
 
 namespace Android.Widget
@@ -14,19 +11,11 @@ namespace Android.Widget
         public FrameLayout(Context context) : base(context)
         {
         }
-
-        public FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
     }
 
     public class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context)
-        {
-        }
-
-        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
 

@@ -4,7 +4,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Android.App;
 using Android.Content.PM;
 
 namespace ZXing.Net.Mobile.Android
@@ -15,27 +14,6 @@ namespace ZXing.Net.Mobile.Android
         public const int PermissionRequestCode = 2020;
 
         private static readonly List<TaskCompletionSource<bool>> _pending = new List<TaskCompletionSource<bool>>();
-
-        /// <summary>True when one of the permissions is not granted yet.</summary>
-        public static bool NeedsPermissionRequest(Activity activity, params string[] permissions)
-        {
-            return permissions.Any(p => activity.CheckSelfPermission(p) != Permission.Granted);
-        }
-
-        /// <summary>Asks for the permissions that are missing; true when all are granted.</summary>
-        public static Task<bool> RequestPermissionsAsync(Activity activity, params string[] permissions)
-        {
-            var missing = permissions.Where(p => activity.CheckSelfPermission(p) != Permission.Granted).ToArray();
-            if (missing.Length == 0)
-                return Task.FromResult(true);
-            var completion = new TaskCompletionSource<bool>();
-            lock (_pending)
-            {
-                _pending.Add(completion);
-            }
-            activity.RequestPermissions(missing, PermissionRequestCode);
-            return completion.Task;
-        }
 
         /// <summary>Completes the scanner's waiting requests with the person's answer; other request codes are not the scanner's.</summary>
         public static void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)

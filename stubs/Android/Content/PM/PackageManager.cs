@@ -77,8 +77,6 @@ namespace Android.Content.PM
         public string VersionName { get; }
 
         public int VersionCode { get; }
-
-        public long LongVersionCode => VersionCode;
     }
 
     public class ApplicationInfo : Java.Lang.Object
@@ -123,10 +121,7 @@ namespace Android.Content.PM
     [System.Flags]
     public enum PackageInfoFlags
     {
-        Activities = 0x1,
-        MetaData = 0x80,
-        MatchDefaultOnly = 0x10000,
-        MatchAll = 0x20000
+        MetaData = 0x80
     }
 
     public enum Permission
@@ -141,45 +136,26 @@ namespace Android.Content.PM
         Landscape = 0,
         Portrait = 1,
         User = 2,
-        Behind = 3,
-        Sensor = 4,
         Nosensor = 5,
         SensorLandscape = 6,
         SensorPortrait = 7,
         ReverseLandscape = 8,
         ReversePortrait = 9,
-        FullSensor = 10,
         UserLandscape = 11,
         UserPortrait = 12,
-        FullUser = 13,
         Locked = 14
     }
 
     [System.Flags]
     public enum ConfigChanges
     {
-        Mcc = 0x1,
-        Mnc = 0x2,
-        Locale = 0x4,
-        Touchscreen = 0x8,
-        Keyboard = 0x10,
-        KeyboardHidden = 0x20,
-        Navigation = 0x40,
         Orientation = 0x80,
-        ScreenLayout = 0x100,
-        UiMode = 0x200,
-        ScreenSize = 0x400,
-        SmallestScreenSize = 0x800,
-        Density = 0x1000,
-        LayoutDirection = 0x2000,
-        FontScale = 0x40000000
+        ScreenSize = 0x400
     }
 
     public enum LaunchMode
     {
         Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
         SingleInstance = 3
     }
 }

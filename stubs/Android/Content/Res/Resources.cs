@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.Host;
-using Android.Util;
 
 namespace Android.Content.Res
 {
@@ -15,10 +14,6 @@ namespace Android.Content.Res
         internal Resources()
         {
         }
-
-        public Configuration Configuration => Phone.Configuration;
-
-        public DisplayMetrics DisplayMetrics => Phone.DisplayMetrics;
 
         /// <summary>
         /// The id of a resource by name and type ("drawable", "mipmap", "string"...), read from the
@@ -69,8 +64,7 @@ namespace Android.Content.Res
     {
         Undefined = 0,
         Portrait = 1,
-        Landscape = 2,
-        Square = 3
+        Landscape = 2
     }
 
     public class AssetManager : Java.Lang.Object
@@ -86,12 +80,6 @@ namespace Android.Content.Res
             if (!File.Exists(path))
                 throw new Java.IO.FileNotFoundException(fileName);
             return File.OpenRead(path);
-        }
-
-        public string[] List(string path)
-        {
-            var folder = Path.Combine(Phone.AppDirectory, "Assets", path);
-            return Directory.Exists(folder) ? Directory.GetFileSystemEntries(folder).Select(Path.GetFileName).ToArray() : new string[0];
         }
     }
 }

@@ -25,11 +25,7 @@ namespace Android.Net.Http
     public enum SslErrorType
     {
         Notyetvalid = 0,
-        Expired = 1,
-        Idmismatch = 2,
-        Untrusted = 3,
-        DateInvalid = 4,
-        Invalid = 5
+        Untrusted = 3
     }
 
     public class SslCertificate : Java.Lang.Object
