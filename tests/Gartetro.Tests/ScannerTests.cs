@@ -27,6 +27,16 @@ namespace Gartetro.Tests
             Assert.Empty(Application.Current.MainPage.Navigation.ModalStack);
         }
 
+        [Fact]
+        public void ARepeatedReadIsSentOnce()
+        {
+            Do("scanner_scanBarcode [\"QR_CODE\"]");
+            var scanner = Scanner;
+            Android.OS.Looper.MainLooper.Post(() => { scanner.Scan("1", BarcodeFormat.QR_CODE); scanner.Scan("1", BarcodeFormat.QR_CODE); });
+            Phone.RunUntilIdle();
+            Assert.Single(Phone.JavaScript, script => script.Contains("scanBarcode"));
+        }
+
         [Theory]
         [InlineData("QR_CODE", "QR_CODE")]
         [InlineData("[\"ean_8_reader\",\"CODE_128\",\"nope\"]", "EAN_8,CODE_128")]

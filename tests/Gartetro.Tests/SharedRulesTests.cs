@@ -26,6 +26,8 @@ namespace Gartetro.Tests
         [InlineData("https://media.tenant.example/", "https://normal.gartetroapp.example/", true, "tenant.example", WebViewNavigationType.Stay)]
         [InlineData("https://login.gartetrotest.example/", "https://normal.gartetroapp.example/", true, "tenant.example", WebViewNavigationType.Stay)]
         [InlineData("https://login.microsoftonline.com/x", "https://normal.gartetroapp.example/", true, "gartetroapp.example", WebViewNavigationType.Stay)]
+        [InlineData("https://login.microsoftonline.com.elsewhere.example/", "https://normal.gartetroapp.example/", true, "gartetroapp.example", WebViewNavigationType.External)]
+        [InlineData("https://normal.gartetroapp.example.elsewhere.example/", "https://normal.gartetroapp.example/", true, "gartetroapp.example", WebViewNavigationType.External)]
         [InlineData("https://elsewhere.example/", "https://normal.gartetroapp.example/", null, "gartetroapp.example", WebViewNavigationType.External)]
         public void NavigationType(string request, string current, bool? isUserAction, string parentDomain, WebViewNavigationType expected)
         {

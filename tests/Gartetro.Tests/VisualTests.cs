@@ -14,6 +14,7 @@ namespace Gartetro.Tests
         [Fact]
         public void StatusBarFollowsThePageWhileContentShows()
         {
+            new Gartetro.Core.ApplicationEvents().ChangeStatusBarColor(new Gartetro.Models.JavascriptModels.StatusBarColorsModel());
             Do("visual_changeStatusBar {\"background\":\"#ff0000\",\"text\":\"#000\"}");
             Assert.Equal(("#FF1E3A5F", false), Bar);
             Do("basic_appIsReady");

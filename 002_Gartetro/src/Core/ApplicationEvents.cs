@@ -139,7 +139,7 @@ namespace Gartetro.Core
         }
         public void ChangeStatusBarColor(StatusBarColorsModel model)
         {
-            OnStatusBarColorChange(this, model);
+            OnStatusBarColorChange?.Invoke(this, model);
         }
         public void ToogleWebview(bool enable, string message = null, bool showLoader = false)
         {

@@ -4,8 +4,8 @@ namespace Gartetro.Utils
     {
         public static string FontFamilySolid => "FontAwesomeSolid";
         /// <summary>
-        /// This is XML character-reference form, which only XAML markup turns into the glyph.
+        /// The close glyph (U+F00D) itself, so it shows in text set from code or through x:Static.
         /// </summary>
-        public static string Times => "&#xf00d;";
+        public static string Times => "\uf00d";
     }
 }

@@ -121,7 +121,7 @@ namespace Gartetro.Utils
         /// </summary>
         public async static Task<T> GetAsync<T>(Uri uri, HttpUtilityRequest request)
         {
-            var client = GetClient();
+            using var client = GetClient();
             if (request != null)
             {
                 if (request.Headers?.Any() ?? false)
@@ -135,7 +135,7 @@ namespace Gartetro.Utils
                 }
             }
 
-            var response = await client.GetAsync(uri);
+            using var response = await client.GetAsync(uri);
             if (response.IsSuccessStatusCode)
             {
                 return await response.Content.ReadAsAsync<T>();
@@ -149,7 +149,7 @@ namespace Gartetro.Utils
         /// </summary>
         public static T Get<T>(Uri uri, HttpUtilityRequest request, out int statusCode)
         {
-            var client = GetClient();
+            using var client = GetClient();
             if (request != null)
             {
                 if (request.Headers?.Any() ?? false)
@@ -161,7 +161,7 @@ namespace Gartetro.Utils
                 }
             }
 
-            var response = client.GetAsync(uri).Result;
+            using var response = client.GetAsync(uri).Result;
             statusCode = (int)response.StatusCode;
             if (response.IsSuccessStatusCode)
             {

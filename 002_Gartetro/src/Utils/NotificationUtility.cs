@@ -38,7 +38,7 @@ namespace Gartetro.Utils
                 {
                     Task.Run(async () =>
                         await HttpUtility.PostAsJsonAsync<string>(uri, request, null)
-                    );
+                    ).ContinueWith(task => Crashes.TrackError(task.Exception), TaskContinuationOptions.OnlyOnFaulted);
                 }
                 else
                 {

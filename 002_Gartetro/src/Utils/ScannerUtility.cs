@@ -91,6 +91,7 @@ namespace Gartetro.Utils
             {
                 if (!_isCancelling)
                 {
+                    _isCancelling = true;
                     Remove();
                     OnScanResult?.Invoke(this, result);
                 }

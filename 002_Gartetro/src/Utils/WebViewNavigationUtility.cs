@@ -172,7 +172,7 @@ namespace Gartetro.Utils
                 {
                     foreach (var domain in _allowedExternalDomains)
                     {
-                        if (uri.Host.Contains(domain))
+                        if (uri.Host == domain || uri.Host.EndsWith("." + domain))
                             return true;
                     }
                 }
@@ -196,7 +196,7 @@ namespace Gartetro.Utils
                 {
                     foreach (var domain in _mediaDomains)
                     {
-                        if (uri.Host.Contains(domain))
+                        if (uri.Host == domain || uri.Host.EndsWith("." + domain))
                             return true;
                     }
                 }
@@ -352,7 +352,7 @@ namespace Gartetro.Utils
             }
 
             // to gartetro subdomains or allowed external urls (idp logins)
-            var isAllowed = (requestUri.Host == null || requestUri.Host.Contains(parentDomain) || IsGartetroDomain(requestUri)) || IsAllowedExternalDomain(requestUri);
+            var isAllowed = (requestUri.Host == null || requestUri.Host == parentDomain || requestUri.Host.EndsWith("." + parentDomain) || IsGartetroDomain(requestUri)) || IsAllowedExternalDomain(requestUri);
             if (isAllowed)
             {
                 return WebViewNavigationType.Stay;
