@@ -42,6 +42,15 @@ namespace Gartetro.Tests
         }
 
         [Fact]
+        public void FailedDownloadOpensNothing()
+        {
+            Do($"download {Page}missing.pdf application/pdf");
+            Assert.True(Reported("download: failed"));
+            Assert.Null(Opened);
+            Assert.DoesNotContain("downloadId", Phone.SecureStorage.Keys);
+        }
+
+        [Fact]
         public void CompletionOfAnotherDownloadOpensNothing()
         {
             Xamarin.Essentials.SecureStorage.SetAsync("downloadId", "99");

@@ -63,9 +63,10 @@ namespace Gartetro.Tests
             Do("user_isLoggedIn true");
             Do("restart");
             Do("token");
-            Assert.False(Js(Phone.PushToken));
+            var token = Phone.PushToken;
+            Assert.False(Js(token));
             Do("user_isLoggedIn false");
-            Assert.True(Js("push.newPushToken('{\"pushToken\":\"" + Phone.PushToken));
+            Assert.True(Js("push.newPushToken('{\"pushToken\":\"" + token));
         }
 
         [Fact]

@@ -14,7 +14,6 @@ namespace Android.Host
     public static partial class Phone
     {
         private const string MessagingEventAction = "com.google.firebase.MESSAGING_EVENT";
-        private const string InstanceIdEventAction = "com.google.firebase.INSTANCE_ID_EVENT";
         private const string FirebaseChannelId = "fcm_fallback_notification_channel";
 
         private static readonly object _pushLock = new object();
@@ -65,7 +64,7 @@ namespace Android.Host
 
         /// <summary>
         /// Firebase replaces the app's token (as when it is rotated or the app's data is restored):
-        /// a new one is issued and handed to the app's registration service (OnNewToken). Returns it.
+        /// a new one is issued and handed to the app's messaging service (OnNewToken). Returns it.
         /// </summary>
         public static string RefreshPushToken()
         {
@@ -77,7 +76,7 @@ namespace Android.Host
             }
             Report("push", $"token refreshed: {token}");
             RunOnMain(EnsureProcess);
-            RunFirebaseService(InstanceIdEventAction, service => service.OnNewToken(token));
+            RunFirebaseService(MessagingEventAction, service => service.OnNewToken(token));
             RunUntilIdle();
             return token;
         }

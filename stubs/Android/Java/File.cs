@@ -10,9 +10,10 @@ namespace Java.IO
 
         private static int _tempCounter;
 
+        /// <summary>An empty path is allowed, as in Java, and resolves to the working folder.</summary>
         public File(string path)
         {
-            AbsolutePath = System.IO.Path.GetFullPath(path);
+            AbsolutePath = System.IO.Path.GetFullPath(path.Length == 0 ? "." : path);
         }
 
         public string AbsolutePath { get; }

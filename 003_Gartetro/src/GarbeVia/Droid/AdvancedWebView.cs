@@ -345,6 +345,7 @@ namespace GarbeVia.Droid
 			}
 			catch { }
 
+			GartetroApplication.Current.ApplicationEvents.OnLocationProviderChanged -= OnLocationProviderChanged;
 			Destroy();
 		}
 
@@ -410,7 +411,7 @@ namespace GarbeVia.Droid
 				{
 					if (_mFileUploadCallbackFirst != null)
 					{
-						_mFileUploadCallbackFirst.OnReceiveValue(intent.Data);
+						_mFileUploadCallbackFirst.OnReceiveValue(Uri.Parse(GetCapturedMediaPath()));
 						_mFileUploadCallbackFirst = null;
 					}
 					else if (_mFileUploadCallbackSecond != null)
@@ -615,7 +616,7 @@ namespace GarbeVia.Droid
 				{
 					additionalHttpHeaders = _mHttpHeaders;
 				}
-				else if (additionalHttpHeaders.Any())
+				else
 				{
 					// Merge the persistent headers into the given ones
 					_mHttpHeaders.ToList().ForEach(x => additionalHttpHeaders[x.Key] = x.Value);
@@ -734,7 +735,7 @@ namespace GarbeVia.Droid
 			}
 			_mFileUploadCallbackSecond = fileUploadCallbackSecond;
 
-			if (_mActivity.TryGetTarget(out Activity a))
+			if (_mActivity?.TryGetTarget(out Activity a) == true)
 			{
 				//
 				// Get content types
@@ -992,7 +993,7 @@ namespace GarbeVia.Droid
 
 			if (Build.VERSION.SdkInt.CompareTo(BuildVersionCodes.P) <= 0)
 			{
-				if (_mActivity.TryGetTarget(out Activity a) == true && a.HasPermissions(Manifest.Permission.WriteExternalStorage) == false)
+				if (_mActivity?.TryGetTarget(out Activity a) == true && a.HasPermissions(Manifest.Permission.WriteExternalStorage) == false)
 				{
 					// Permission not yet granted: store download information and ask for permission
 					_mFileDownloadContext = context;
@@ -1048,7 +1049,8 @@ namespace GarbeVia.Droid
 					// Retry the download with a plain notification
 					downloadId = dm.Enqueue(request);
 
-					return false;
+					await SecureStorage.SetAsync("fileName", toFilename);
+					await SecureStorage.SetAsync("downloadId", downloadId.ToString());
 				}
 			}
 			catch (Java.Lang.IllegalArgumentException)
@@ -1087,7 +1089,7 @@ namespace GarbeVia.Droid
 
 		public void RequestGeolocation(string origin, GeolocationPermissions.ICallback callback)
 		{
-			if (_mActivity.TryGetTarget(out Activity a) == true)
+			if (_mActivity?.TryGetTarget(out Activity a) == true)
 			{
 				if (a.HasPermissions(Manifest.Permission.AccessFineLocation))
 				{

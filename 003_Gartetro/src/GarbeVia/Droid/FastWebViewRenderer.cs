@@ -91,8 +91,9 @@ namespace GarbeVia.Droid
 			}
 
 			var appEvents = GartetroApplication.Current.ApplicationEvents;
-			// These two are added on every call and never removed in Dispose, so each element
-			// change adds another handler.
+			// Removed first, so an element change does not add a second handler; Dispose removes them.
+			appEvents.OnAppReady -= OnAppReady;
+			appEvents.OnReloadWebView -= OnReloadWebView;
 			appEvents.OnAppReady +=  OnAppReady;
 			appEvents.OnReloadWebView += OnReloadWebView;
 		}
@@ -656,6 +657,8 @@ namespace GarbeVia.Droid
 				appEvents.OnAppOpenedFromUrl -= OnAppOpenedFromUrl;
 				appEvents.OnAppPause -= OnAppPause;
 				appEvents.OnAppResume -= OnAppResume;
+				appEvents.OnAppReady -= OnAppReady;
+				appEvents.OnReloadWebView -= OnReloadWebView;
 			}
 			
 			// Destroys the native view and drops the reference so later callbacks skip it.

@@ -13,11 +13,12 @@ using Android.Util;
 namespace Gartetro.Droid
 {
     /// <summary>
-    /// Receives FCM data and notification messages for the app.
+    /// Receives FCM data and notification messages for the app, and new tokens through the
+    /// registration base, since Firebase hands both to the MESSAGING_EVENT service.
     /// </summary>
     [Service(Exported = true)]
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
-    public class BaseFcmMessagingService : FirebaseMessagingService
+    public class BaseFcmMessagingService : BaseFcmRegistrationService
     {
         private const string TAG = "GARTETRO>>>FCM";
         public static NotificationFeatures NotificationFeatures = NotificationFeatures.All;

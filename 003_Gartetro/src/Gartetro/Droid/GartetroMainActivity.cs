@@ -355,7 +355,7 @@ namespace Gartetro.Droid
         {
             if (intent?.Data != null && intent.Data.GetType().IsSubclassOf(typeof(Android.Net.Uri)))
             {
-                Uri appLinkUri = new Uri(intent.DataString);
+                Uri appLinkUri = HttpUtility.GetUri(intent.DataString);
 
                 if (appLinkUri != null)
                 {

@@ -302,6 +302,9 @@ namespace Gartetro.Droid.Core
             }
             catch (Exception ex)
             {
+                result.Status = BiometricStatus.Error;
+                result.ErrorCode = "BIOMETRIC_UNKNOWN_ERROR";
+                result.ErrorMessage = ex.Message;
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
 

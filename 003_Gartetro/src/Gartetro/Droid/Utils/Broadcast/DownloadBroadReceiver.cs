@@ -34,13 +34,13 @@ namespace Gartetro.Droid.Utils.Broadcast
             ImageDownloadQuery.SetFilterById(id);
 
             ICursor c = ((DownloadManager)context.GetSystemService(Context.DownloadService)).InvokeQuery(ImageDownloadQuery);
-            // With no matching row the path stays empty, File.Exists is false, and nothing is
-            // opened.
+            // With no matching row, or no local file (a failed download), the path stays empty,
+            // File.Exists is false, and nothing is opened.
             if (c.MoveToFirst())
             {
-                downloadLocalUri = c.GetString(c.GetColumnIndex(DownloadManager.ColumnLocalUri)).Replace("file://", "");
-                c.Close();
+                downloadLocalUri = c.GetString(c.GetColumnIndex(DownloadManager.ColumnLocalUri))?.Replace("file://", "") ?? "";
             }
+            c.Close();
 
             // Only the download whose id was saved under "downloadId" is opened; other completed
             // downloads are ignored.
