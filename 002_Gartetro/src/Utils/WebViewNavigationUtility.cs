@@ -172,7 +172,7 @@ namespace Gartetro.Utils
                 {
                     foreach (var domain in _allowedExternalDomains)
                     {
-                        if (uri.Host == domain || uri.Host.EndsWith("." + domain))
+                        if (IsDomainOrSubdomain(uri.Host, domain))
                             return true;
                     }
                 }
@@ -182,6 +182,11 @@ namespace Gartetro.Utils
                 }
             }
             return false;
+        }
+
+        static bool IsDomainOrSubdomain(string host, string domain)
+        {
+            return host == domain || host.EndsWith("." + domain);
         }
 
         public static bool IsGartetroMediaDomain(string url, string endpointType)
@@ -196,7 +201,7 @@ namespace Gartetro.Utils
                 {
                     foreach (var domain in _mediaDomains)
                     {
-                        if (uri.Host == domain || uri.Host.EndsWith("." + domain))
+                        if (IsDomainOrSubdomain(uri.Host, domain))
                             return true;
                     }
                 }
@@ -352,7 +357,7 @@ namespace Gartetro.Utils
             }
 
             // to gartetro subdomains or allowed external urls (idp logins)
-            var isAllowed = (requestUri.Host == null || requestUri.Host == parentDomain || requestUri.Host.EndsWith("." + parentDomain) || IsGartetroDomain(requestUri)) || IsAllowedExternalDomain(requestUri);
+            var isAllowed = (requestUri.Host == null || IsDomainOrSubdomain(requestUri.Host, parentDomain) || IsGartetroDomain(requestUri)) || IsAllowedExternalDomain(requestUri);
             if (isAllowed)
             {
                 return WebViewNavigationType.Stay;

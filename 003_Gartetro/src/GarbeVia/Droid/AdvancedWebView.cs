@@ -1035,9 +1035,6 @@ namespace GarbeVia.Droid
 				try
 				{
 					downloadId = dm.Enqueue(request);
-
-					await SecureStorage.SetAsync("fileName", toFilename);
-					await SecureStorage.SetAsync("downloadId", downloadId.ToString());
 				}
 				catch (Java.Lang.SecurityException)
 				{
@@ -1048,10 +1045,10 @@ namespace GarbeVia.Droid
 
 					// Retry the download with a plain notification
 					downloadId = dm.Enqueue(request);
-
-					await SecureStorage.SetAsync("fileName", toFilename);
-					await SecureStorage.SetAsync("downloadId", downloadId.ToString());
 				}
+
+				await SecureStorage.SetAsync("fileName", toFilename);
+				await SecureStorage.SetAsync("downloadId", downloadId.ToString());
 			}
 			catch (Java.Lang.IllegalArgumentException)
 			{
