@@ -35,7 +35,7 @@ namespace Example
         {
             Server = LocalServer.Start(wwwFolder);
             Phone.ExampleHostsServer = Server.Address;
-            Phone.Install(Folder("001_NormalDroid"), typeof(Normal.Droid.MainActivity).Assembly);
+            Phone.Install(Folder("Normal.Droid"), typeof(Normal.Droid.MainActivity).Assembly);
             CrossSettings.FilePath = Path.Combine(Phone.DataDirectory, "settings.json");
             Phone.Launch(link);
         }
