@@ -183,7 +183,7 @@ namespace Gartetro
             bool handled = false;
             // Only the difference between two readings is used, so the reference point of this
             // millisecond count does not matter.
-            long unixMilliseconds = (long)(DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond);
+            long unixMilliseconds = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond;
 
             if (this.WebView.CanGoBack())
             {

@@ -108,7 +108,7 @@ namespace GarbeVia.Droid
 			var appEvents = GartetroApplication.Current.ApplicationEvents;
 			InitWebView();
 			
-			if ((object)e.OldElement != null)
+			if (e.OldElement != null)
 			{
 				// Removed before the new element adds its own interface, so only one interface is
 				// registered under the name.
@@ -128,7 +128,7 @@ namespace GarbeVia.Droid
 				nativeWebView.ExitFullscreenRequested -= OnExitFullscreenRequested;
 			}
 
-			if ((object)e.NewElement != null)
+			if (e.NewElement != null)
 			{
 				var view = e.NewElement;
 				_jsInterface = new JavascriptInterface(nativeWebView);
@@ -154,7 +154,6 @@ namespace GarbeVia.Droid
 				if (uri != null)
 				{
 					string stringUri = uri.ToString();
-					string viewUri = view.Uri.ToString();
 				
 					// The page is loaded here only when the startup URI equals the element's own
 					// URI.
@@ -162,7 +161,7 @@ namespace GarbeVia.Droid
 
 					if (isStartupUri)
 					{
-						((Android.Views.View)nativeWebView).LayoutParameters = new Android.Widget.RelativeLayout.LayoutParams(
+						nativeWebView.LayoutParameters = new Android.Widget.RelativeLayout.LayoutParams(
 							ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 						nativeWebView.LoadUrl(stringUri);
 					}
@@ -198,7 +197,7 @@ namespace GarbeVia.Droid
 		
 		protected void OnBackNavigationChecking (object sender, NavigationCheckingEventArgs args)
 		{
-			if ((object)Control != null)
+			if (Control != null)
 			{
           		args.NavigationAllowed = WebViewNavigationUtility.BackNavigationAllowed(Control.CanGoBack(), Control.Url, GetPreviousPage());
 			}
@@ -286,7 +285,7 @@ namespace GarbeVia.Droid
 
 		private void OnEnterFullscreenRequested(object sender, EnterFullScreenRequestedEventArgs eventArgs)
 		{
-			if ((object)Element.EnterFullScreenCommand != null && Element.EnterFullScreenCommand.CanExecute(null))
+			if (Element.EnterFullScreenCommand != null && Element.EnterFullScreenCommand.CanExecute(null))
 			{
 				Element.EnterFullScreenCommand.Execute(eventArgs.View.ToView());
 			}
@@ -294,7 +293,7 @@ namespace GarbeVia.Droid
 		
 		private void OnExitFullscreenRequested(object sender, EventArgs eventArgs)
 		{
-			if ((object)Element.ExitFullScreenCommand != null && Element.ExitFullScreenCommand.CanExecute(null))
+			if (Element.ExitFullScreenCommand != null && Element.ExitFullScreenCommand.CanExecute(null))
 			{
 				Element.ExitFullScreenCommand.Execute(null);
 			}
@@ -466,7 +465,7 @@ namespace GarbeVia.Droid
 		public async void OnDownloadRequested(string url, string suggestedFilename, string mimeType, long contentLength,
 			string contentDisposition, string userAgent)
 		{
-			bool b = await nativeWebView.HandleDownloadAsync(Context, url, suggestedFilename);
+			await nativeWebView.HandleDownloadAsync(Context, url, suggestedFilename);
 		}
 
 		/// <summary>
@@ -474,9 +473,9 @@ namespace GarbeVia.Droid
 		/// </summary>
 		public bool ShouldOverrideUrlLoading(string currentUrl, IWebResourceRequest request)
 		{
-			string requestUrr = request.Url.ToString();
+			string requestUrl = request.Url.ToString();
 
-			WebViewNavigationType navigationType = WebViewNavigationUtility.GetNavigationType(request.Url.ToString(),
+			WebViewNavigationType navigationType = WebViewNavigationUtility.GetNavigationType(requestUrl,
 				currentUrl, request.HasGesture, Element.ParentDomain);
 
 			bool shouldOverrideUrlLoading = false;
@@ -488,7 +487,7 @@ namespace GarbeVia.Droid
 					break;
 				case WebViewNavigationType.External:
 					shouldOverrideUrlLoading = true;
-					var uri = HttpUtility.GetUri(requestUrr);
+					var uri = HttpUtility.GetUri(requestUrl);
 					try
 					{
 						// Web links open in the browser; other schemes go to the system launcher.
@@ -601,7 +600,7 @@ namespace GarbeVia.Droid
 			// Each call takes a new ID; only the latest call, or one not cleared by
 			// SetContentAsUnloaded, marks content loaded after its delay.
 			var id = Guid.NewGuid().ToString();
-			previousLoadID = string.Copy(id);
+			previousLoadID = id;
 
 			await System.Threading.Tasks.Task.Delay(delay);
 

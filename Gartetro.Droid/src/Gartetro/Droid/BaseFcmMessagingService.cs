@@ -103,11 +103,9 @@ namespace Gartetro.Droid
         // Treats any process importance other than Foreground, including Visible, as background.
         private bool IsApplicationInTheBackground()
         {
-            bool result;
             var myBackgroundState = new Android.App.ActivityManager.RunningAppProcessInfo();
             Android.App.ActivityManager.GetMyMemoryState(myBackgroundState);
-            result = myBackgroundState.Importance != Android.App.Importance.Foreground;
-            return result;
+            return myBackgroundState.Importance != Android.App.Importance.Foreground;
         }
 
         public override void OnDeletedMessages()

@@ -19,10 +19,9 @@ namespace Gartetro.Droid
         {
             try
             {
-                var androidToken = token;
-                Log.Debug(TAG, "Refreshed token: " + androidToken);
-                GartetroApplication.Current.ApplicationEvents.PushTokenRefreshed(androidToken);
-                SendRegistrationToServer(androidToken);
+                Log.Debug(TAG, "Refreshed token: " + token);
+                GartetroApplication.Current.ApplicationEvents.PushTokenRefreshed(token);
+                SendRegistrationToServer(token);
             }
             catch (Exception exc)
             {

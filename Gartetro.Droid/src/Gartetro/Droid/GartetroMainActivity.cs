@@ -144,11 +144,10 @@ namespace Gartetro.Droid
                             alert.SetMessage(message);
                             alert.SetCanceledOnTouchOutside(false);
 
-                            EventHandler<DialogClickEventArgs> cancelButtonClick;
                             if (!result.IsRequiredUpdate)
                             {
                                 //Add cancle (skip update) button
-                                alert.SetButton(cancleButton, cancelButtonClick = (c, ev) =>
+                                alert.SetButton(cancleButton, (c, ev) =>
                                 {
                                     //Mark this update as skipped and start the app
                                     Device.BeginInvokeOnMainThread(() =>
@@ -164,9 +163,8 @@ namespace Gartetro.Droid
                                 });
                             }
 
-                            EventHandler<DialogClickEventArgs> confirmButtonClick;
                             // Add update button
-                            alert.SetButton2(confirmButton, confirmButtonClick = (c, ev) =>
+                            alert.SetButton2(confirmButton, (c, ev) =>
                             {
                                 try
                                 {
@@ -277,7 +275,7 @@ namespace Gartetro.Droid
                 _temporaryScreenOrientation = orientation;
             }
 
-            this.RequestedOrientation = (ScreenOrientation)androidOrientation;
+            this.RequestedOrientation = androidOrientation;
         }
 
         #region Push Notification Logic
@@ -299,7 +297,7 @@ namespace Gartetro.Droid
             }
         }
 
-        private void DisableBatteryOptimizationsAsync()
+        private void DisableBatteryOptimizations()
         {
             var batteryManager = (Android.OS.PowerManager)GetSystemService(Context.PowerService);
             if ((int)Android.OS.Build.VERSION.SdkInt >= 23 && !batteryManager.IsIgnoringBatteryOptimizations(PackageName))

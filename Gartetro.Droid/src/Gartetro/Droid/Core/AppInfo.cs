@@ -68,10 +68,8 @@ namespace Gartetro.Droid.Core
         {
             get
             {
-
-                string name;
                 // The user-set name may be absent on some devices; Build.Model is used then.
-                name = Settings.System.GetString(Application.Context.ContentResolver, "device_name");
+                string name = Settings.System.GetString(Application.Context.ContentResolver, "device_name");
                 if (string.IsNullOrWhiteSpace(name))
                     name = DeviceModel;
                 return name;

@@ -459,13 +459,13 @@ namespace Gartetro.Droid.Core
                 case BiometricManager.BiometricErrorUnsupported:
                     return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because the specified options are incompatible with the current Android version." };
                 case BiometricManager.BiometricErrorSecurityUpdateRequired:
-                    return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because a security vulnerability has been discovered with one or more hardware sensors." }; ;
+                    return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because a security vulnerability has been discovered with one or more hardware sensors." };
                 case BiometricManager.BiometricErrorNoHardware:
-                    return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because there is no suitable hardware (e.g. no biometric sensor or no keyguard)." }; ;
+                    return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because there is no suitable hardware (e.g. no biometric sensor or no keyguard)." };
                 case BiometricManager.BiometricErrorNoneEnrolled:
-                    return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because no biometric or device credential is enrolled." }; ;
+                    return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because no biometric or device credential is enrolled." };
                 case BiometricManager.BiometricErrorHwUnavailable:
-                    return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because the hardware is unavailable." }; ;
+                    return new BiometricStatusResultModel() { Status = BiometricStatus.Error, ErrorCode = "BIOMETRIC_NOT_AVAILABLE", ErrorMessage = "The user can't authenticate because the hardware is unavailable." };
                 default:
                     return new BiometricStatusResultModel();
             }

@@ -34,8 +34,7 @@ namespace Gartetro.Droid.Utils
                 if (androidToken == null)
                 {
                     FirebaseApp.InitializeApp(activity);
-                    var result = await FirebaseMessaging.Instance.GetToken();
-                    var token = result;
+                    var token = await FirebaseMessaging.Instance.GetToken();
                     Log.Debug(">>>", $"InstanceID token: {token}");
                 }
             }
