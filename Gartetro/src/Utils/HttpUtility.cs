@@ -76,15 +76,14 @@ namespace Gartetro.Utils
                     // Pairs are joined as " a=1; b=2;", then the leading space and trailing ';'
                     // are cut to give "a=1; b=2". The Any() check guarantees at least one pair, so
                     // both Remove calls have characters to cut.
-                    string cookiesJson = "";
+                    string cookieHeader = "";
                     foreach (var cook in cookies)
                     {
-                        cookiesJson += $" {cook.Key}={cook.Value};";
+                        cookieHeader += $" {cook.Key}={cook.Value};";
                     }
-                    cookiesJson = cookiesJson.Remove(0, 1);
-                    cookiesJson = cookiesJson.Remove(cookiesJson.Length - 1, 1);
-                    request.Headers.Add("Cookie", cookiesJson);
-                    cookiesJson = null;
+                    cookieHeader = cookieHeader.Remove(0, 1);
+                    cookieHeader = cookieHeader.Remove(cookieHeader.Length - 1, 1);
+                    request.Headers.Add("Cookie", cookieHeader);
                 }
                 try
                 {
@@ -96,7 +95,6 @@ namespace Gartetro.Utils
                         result.ContentHeaders = msg.Content.Headers;
                         return result;
                     }
-                    msg = null;
                 }
                 catch (Exception ex)
                 {
@@ -254,7 +252,7 @@ namespace Gartetro.Utils
             using (var handler = new ProgressMessageHandler(new HttpClientHandler { UseCookies = false }))
             using (var client = new HttpClient(handler))
             {
-                var request1 = new HttpRequestMessage(method, uri);
+                var requestMessage = new HttpRequestMessage(method, uri);
                 if (request != null)
                 {
                     if (request.Headers?.Any() ?? false)
@@ -267,18 +265,17 @@ namespace Gartetro.Utils
                     if (request?.Cookies?.Keys.Any() ?? false)
                     {
                         // Same joining as in DownloadFileAsync, so {a:1, b:2} becomes "a=1; b=2".
-                        string cookiesJson = "";
+                        string cookieHeader = "";
                         foreach (var cook in request.Cookies)
                         {
-                            cookiesJson += $" {cook.Key}={cook.Value};";
+                            cookieHeader += $" {cook.Key}={cook.Value};";
                         }
-                        cookiesJson = cookiesJson.Remove(0, 1);
-                        cookiesJson = cookiesJson.Remove(cookiesJson.Length - 1, 1);
-                        request1.Headers.Add("Cookie", cookiesJson);
-                        cookiesJson = null;
+                        cookieHeader = cookieHeader.Remove(0, 1);
+                        cookieHeader = cookieHeader.Remove(cookieHeader.Length - 1, 1);
+                        requestMessage.Headers.Add("Cookie", cookieHeader);
                     }
                 }
-                return await client.SendAsync(request1);
+                return await client.SendAsync(requestMessage);
             }
         }
 

@@ -222,7 +222,7 @@ namespace GarbeVia.Droid
 		{
 			try
 			{
-				if ((int)Build.VERSION.SdkInt >= 28)
+				if (Build.VERSION.SdkInt.CompareTo(BuildVersionCodes.P) >= 0)
 				{
 					if (_mLocationManager.TryGetTarget(out LocationManager locationManager))
 					{

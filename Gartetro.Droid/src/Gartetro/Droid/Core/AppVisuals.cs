@@ -17,14 +17,14 @@ namespace Gartetro.Droid.Core
         public void SetStatusBarBackground(Xamarin.Forms.Color color, ApplicationConfiguration applicationConfiguration)
         {
             // SetStatusBarColor exists only from API 21.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 // Needs an activity currently tracked by CrossCurrentActivity.
-                var window = CrossCurrentActivity.Current.Activity;
+                var activity = CrossCurrentActivity.Current.Activity;
                 if (color == Xamarin.Forms.Color.Transparent)
                     color = applicationConfiguration.StatusBarBackgroundColor;
 
-                window.Window.SetStatusBarColor(color.ToAndroid());
+                activity.Window.SetStatusBarColor(color.ToAndroid());
             }
         }
 
@@ -33,26 +33,26 @@ namespace Gartetro.Droid.Core
 
             try
             {
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
                 {
-                    var window = CrossCurrentActivity.Current.Activity;
+                    var activity = CrossCurrentActivity.Current.Activity;
 
                     var contentStyle = Gartetro.Utils.ColorUtility.GetStatusBarContentStyle(color, applicationConfiguration.StatusBarContentStyle);
 
-                    var flags = window.Window.DecorView.SystemUiVisibility;
+                    var flags = activity.Window.DecorView.SystemUiVisibility;
                     // Dark content means the LightStatusBar flag (light bar, dark icons); that
                     // flag only takes effect from API 23.
                     if (contentStyle == Gartetro.StatusBarContentStyle.Dark)
                     {
                         if (!flags.HasFlag(SystemUiFlags.LightStatusBar))
-                            flags = flags |= SystemUiFlags.LightStatusBar;
+                            flags |= SystemUiFlags.LightStatusBar;
                     }
                     else
                     {
                         if (flags.HasFlag(SystemUiFlags.LightStatusBar))
                             flags = flags & ~SystemUiFlags.LightStatusBar;
                     }
-                    window.Window.DecorView.SystemUiVisibility = flags;
+                    activity.Window.DecorView.SystemUiVisibility = flags;
                 }
             }
             catch { }

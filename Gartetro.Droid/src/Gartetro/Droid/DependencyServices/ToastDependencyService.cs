@@ -21,7 +21,7 @@ namespace Gartetro.Droid.DependencyServices
 
             // Keeps alpha and sets each colour to 0.3 × alpha plus the background channel; with
             // black, an opaque pixel becomes about (77, 77, 77).
-            var layerDrawable = new ColorMatrixColorFilter(new float[]{
+            var colorFilter = new ColorMatrixColorFilter(new float[]{
                                     0,0,0,00.3f,backgroundColor.R,
                                     0,0,0,00.3f, backgroundColor.G,
                                     0,0,0,00.3f, backgroundColor.B,
@@ -39,9 +39,9 @@ namespace Gartetro.Droid.DependencyServices
 
             var view = toast.View;
             // From API 30, text toasts may have no view, so styling is applied only up to API 29.
-            if ((int)Android.OS.Build.VERSION.SdkInt <= 29)
+            if (Android.OS.Build.VERSION.SdkInt <= Android.OS.BuildVersionCodes.Q)
             {
-                view.Background.SetColorFilter(layerDrawable);
+                view.Background.SetColorFilter(colorFilter);
                 view.SetMinimumWidth(width);
                 view.FindViewById<TextView>(Android.Resource.Id.Message).SetTextColor(Android.Graphics.Color.White);
             }

@@ -29,11 +29,11 @@ namespace Gartetro.Droid.Utils.Broadcast
             // Falls back to -1 when the broadcast carries no download id.
             long id = intent.GetLongExtra(DownloadManager.ExtraDownloadId, -1);
             string downloadLocalUri = "";
-            DownloadManager.Query ImageDownloadQuery = new DownloadManager.Query();
+            DownloadManager.Query downloadQuery = new DownloadManager.Query();
 
-            ImageDownloadQuery.SetFilterById(id);
+            downloadQuery.SetFilterById(id);
 
-            ICursor c = ((DownloadManager)context.GetSystemService(Context.DownloadService)).InvokeQuery(ImageDownloadQuery);
+            ICursor c = ((DownloadManager)context.GetSystemService(Context.DownloadService)).InvokeQuery(downloadQuery);
             // With no matching row, or no local file (a failed download), the path stays empty,
             // File.Exists is false, and nothing is opened.
             if (c.MoveToFirst())
@@ -62,10 +62,9 @@ namespace Gartetro.Droid.Utils.Broadcast
 
                         string extension = MimeTypeMap.GetFileExtensionFromUrl(uri.ToString());
                         string mimeType = MimeTypeMap.Singleton.GetMimeTypeFromExtension(extension.ToLower());
-                        Uri newUri = null;
                         Intent promptInstall = null;
 
-                        newUri = FileProvider.GetUriForFile(context, FILEPROVIDER_AUTHORITY, file);
+                        Uri newUri = FileProvider.GetUriForFile(context, FILEPROVIDER_AUTHORITY, file);
 
                         // APKs go through Install, and promptInstall stays null, so the viewer
                         // intent below never starts as well.
